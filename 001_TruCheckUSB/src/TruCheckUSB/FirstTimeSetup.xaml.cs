@@ -1,0 +1,52 @@
+using System.Windows;
+using System.Windows.Controls;
+
+namespace TruCheckUSB
+{
+    /// <summary>
+    /// Interaction logic for FirstTimeSetup.xaml
+    /// </summary>
+    public partial class FirstTimeSetup : Window
+    {
+        private bool uid;
+        private bool autoPrint;
+
+        public FirstTimeSetup()
+        {
+            InitializeComponent();
+        }
+
+        /// <summary>
+        /// The ref arguments are copied into fields. Later changes are made to these fields only.
+        /// </summary>
+        public FirstTimeSetup(ref bool uid, ref bool autoPrint)
+            :this()
+        {
+            this.uid = uid;
+            this.autoPrint = autoPrint;
+        }
+
+        private void ok_Click(object sender, RoutedEventArgs e)
+        {
+            this.Close();
+        }
+
+        private bool GetResult(bool? var)
+        {
+            if (var == null)
+                return false;
+            else
+                return (bool)var;
+        }
+
+        /// <summary>
+        /// All four radio buttons share this handler. Both choices are recomputed from the named
+        /// buttons, and an unchecked named button means the other option.
+        /// </summary>
+        private void radioBtn_CheckedChanged(object sender, RoutedEventArgs e)
+        {
+            this.uid = GetResult(this.uidApplication.IsChecked);
+            this.autoPrint = GetResult(this.print.IsChecked);
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace HardwareWizard
+{
+	partial class FrmSelect
+	{
+		/// <summary>
+		/// Required designer variable.
+		/// </summary>
+		private System.ComponentModel.Container components = null;
+	}
+}

@@ -1,0 +1,40 @@
+using System;
+using System.Windows;
+using System.Windows.Controls.Primitives;
+using System.Windows.Interop;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+
+namespace TruCheckMultiControls
+{
+    /// <summary>
+    /// Provides functionality for a Move adorner to Adorning element. 
+    /// This is a private class.
+    /// </summary>
+    internal class TransparentThumb : Thumb
+    {
+        private ImageSource _iconSource;
+        public TransparentThumb()
+        {
+            _iconSource = Imaging.CreateBitmapSourceFromHBitmap(TruCheckUSB.Properties.Resources.MoveIcon.GetHbitmap(),
+                                                                IntPtr.Zero,
+                                                                Int32Rect.Empty,
+                                                                BitmapSizeOptions.FromEmptyOptions());
+
+        }
+        protected override Visual GetVisualChild(int index)
+        {
+            return null;
+        }
+        protected override void OnRender(DrawingContext drawingContext)
+        {
+            SolidColorBrush cBrush = new SolidColorBrush(Colors.White);
+            cBrush.Opacity = 0.5;
+            drawingContext.DrawRoundedRectangle(cBrush, null, new Rect(DesiredSize), 2, 2);
+            drawingContext.DrawImage(_iconSource, new Rect(DesiredSize));
+
+
+        }
+
+    }
+}
