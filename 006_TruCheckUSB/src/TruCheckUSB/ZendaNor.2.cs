@@ -22,8 +22,6 @@ using System.Xml.Serialization;
 using TruCheckCoreManaged;
 using TruCheckDataTypes;
 using PdfSharp.Pdf;
-using Fonet;
-using Fonet.Fo;
 using System.Xml.Schema;
 using Color = System.Drawing.Color;
 using Brushes = System.Drawing.Brushes;

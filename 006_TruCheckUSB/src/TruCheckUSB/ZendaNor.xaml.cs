@@ -14,7 +14,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml;
-using Fonet;
 using PdfSharp.Pdf;
 using TruCheckCoreManaged;
 using TruCheckDataTypes;
