@@ -68,7 +68,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 					camInfo = melremexCam.GetCameraInfo();
 					isCameraOpen = true;
 					CameraProperty cameraProperty = new CameraProperty();
-					cameraProperty.type = PropertyType.GAIN;
+					cameraProperty.type = PropertyType.Gain;
 					cameraProperty.onOff = true;
 					cameraProperty.onePush = false;
 					cameraProperty.absControl = true;
@@ -90,7 +90,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 						melremexCam.SetTriggerMode(trigMode);
 					}
 					FC2Config configuration = melremexCam.GetConfiguration();
-					configuration.grabMode = GrabMode.DROP_FRAMES;
+					configuration.grabMode = GrabMode.DropFrames;
 					configuration.grabTimeout = 1000;
 					melremexCam.SetConfiguration(configuration);
 					// Only models whose name contains "Chameleon" get a fixed video mode and
@@ -103,7 +103,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 					else if (camInfo.modelName.Contains("Chameleon"))
 					{
 						cameraType = PTGCameraType.USB;
-						melremexCam.SetVideoModeAndFrameRate(VideoMode.VM_1280x960Y8, FrameRate.FR_7_5);
+						melremexCam.SetVideoModeAndFrameRate(VideoMode.VideoMode1280x960Y8, FrameRate.FrameRate7_5);
 						melremexCam.StartCapture();
 					}
 					if (triggerPresent)
@@ -153,14 +153,14 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 			if (isCameraOpen)
 			{
 				CameraProperty cameraProperty = new CameraProperty();
-				cameraProperty.type = PropertyType.SHUTTER;
+				cameraProperty.type = PropertyType.Shutter;
 				cameraProperty.onOff = true;
 				cameraProperty.onePush = false;
 				cameraProperty.absControl = true;
 				cameraProperty.autoManualMode = false;
 				cameraProperty.absValue = (float)timeInMs;
 				melremexCam.SetProperty(cameraProperty);
-				CameraProperty property = melremexCam.GetProperty(PropertyType.SHUTTER);
+				CameraProperty property = melremexCam.GetProperty(PropertyType.Shutter);
 				result = 0;
 				*newTimeInMs = property.absValue;
 			}
