@@ -174,6 +174,63 @@ namespace FFTTools
             return (int)(Real + 0.5f );
         }
 
+        /// <summary>
+        /// Two-dimensional transform in place of c, indexed [x, y]: FFT over every row, then over
+        /// every column, with dir as in FFT. nx and ny must be powers of two; false when not.
+        /// </summary>
+        public static unsafe bool FFT2D(ComplexManaged[,] c, int nx, int ny, int dir)
+        {
+            int m, twopm;
+            if (!Powerof2(nx, &m, &twopm))
+            {
+                return false;
+            }
+            double[] real = new double[nx];
+            double[] imag = new double[nx];
+            for (int j = 0; j < ny; j++)
+            {
+                for (int i = 0; i < nx; i++)
+                {
+                    real[i] = c[i, j].real;
+                    imag[i] = c[i, j].imag;
+                }
+                fixed (double* x = real, y = imag)
+                {
+                    FFT(dir, m, x, y);
+                }
+                for (int i = 0; i < nx; i++)
+                {
+                    c[i, j].real = (float)real[i];
+                    c[i, j].imag = (float)imag[i];
+                }
+            }
+
+            if (!Powerof2(ny, &m, &twopm))
+            {
+                return false;
+            }
+            real = new double[ny];
+            imag = new double[ny];
+            for (int i = 0; i < nx; i++)
+            {
+                for (int j = 0; j < ny; j++)
+                {
+                    real[j] = c[i, j].real;
+                    imag[j] = c[i, j].imag;
+                }
+                fixed (double* x = real, y = imag)
+                {
+                    FFT(dir, m, x, y);
+                }
+                for (int j = 0; j < ny; j++)
+                {
+                    c[i, j].real = (float)real[j];
+                    c[i, j].imag = (float)imag[j];
+                }
+            }
+            return true;
+        }
+
         public static double log2(double x)
         {
             // The 0.001 bias stops a result such as 8.9999999 for 512 from truncating down to 8

@@ -2,8 +2,6 @@ using FFTTools;
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
-using TruCheckDataTypes.DataModel.VerificationFeatures;
-using TruCheckDataTypes.TruCheckUSBTypeDefs;
 
 
 // DIRECTIONS

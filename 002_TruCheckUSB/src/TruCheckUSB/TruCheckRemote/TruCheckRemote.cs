@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using TruCheckUSB.TruCheckRemote.TruCheckUSBCamera;
-using TruCheckUSB.TruCheckRemote.TruCheckUSBLaser;
 
 namespace TruCheckUSB.TruCheckRemote
 {

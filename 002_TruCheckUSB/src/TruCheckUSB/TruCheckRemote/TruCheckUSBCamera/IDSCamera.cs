@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using TruCheckDataTypes.TruCheckUSBTypeDefs;
 
 namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 {

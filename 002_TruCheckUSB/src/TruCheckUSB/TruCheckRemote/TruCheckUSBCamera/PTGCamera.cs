@@ -225,6 +225,11 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 			return 0;
 		}
 
+		public override string ReadEEPROM()
+		{
+			return "";
+		}
+
 		public override string ReadSerialNumber()
 		{
 			string text = "N/A";

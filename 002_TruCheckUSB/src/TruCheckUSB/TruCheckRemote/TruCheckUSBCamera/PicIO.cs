@@ -244,7 +244,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
                 // success the file is rewritten to the card in segments.
                 if (!File.Exists(workingDir + fileName) || new FileInfo(workingDir + fileName).Length == 0)
                 {
-                    workerThread = new Thread(new ThreadStart(ReadFileFromSDCardThreadStart));
+                    workerThread = new Thread(new ThreadStart(ReadFileAsyncFromSDCardThreadStart));
                     workerThread.Name = "PicIO::ReadFilesFromMemory";
                     workerThread.Priority = ThreadPriority.Highest;
                     workerThread.Start();

@@ -1,8 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;
-using TruCheckDataTypes.TruCheckInterface;
-using TruCheckDataTypes.TruCheckUSBTypeDefs;
 
 namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 {

@@ -6,8 +6,6 @@ using System.Runtime.InteropServices;
 using System.IO;
 using System.Windows.Forms;
 using FFTTools;
-using TruCheckDataTypes.TruCheckUSBTypeDefs;
-using TruCheckDataTypes.TruCheckInterface;
 
 namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 {
@@ -130,6 +128,112 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
         public void SetNoHardware()
         {
             isCameraOpen = false;
+        }
+
+        /// <summary>
+        /// Loads the shading gains from the calibration file, or from the old reference file when
+        /// that one is missing or of no known size: ImageWidth x ImageHeight 16-bit gains, or the
+        /// old frequency form (1052676 bytes). Without either, correction stays off and, unless
+        /// suppressed, the user is told.
+        /// </summary>
+        public unsafe void LoadShadeArrayFromFile(String wilFilePath, String oldWilFilePath)
+        {
+            UInt16[] shade = new UInt16[imageWidth * imageHeight];
+            shadingDataLoaded = false;
+            foreach (String path in new String[] { wilFilePath, oldWilFilePath })
+            {
+                if (!shadingDataLoaded && File.Exists(path))
+                {
+                    using (BinaryReader reader = new BinaryReader(File.OpenRead(path)))
+                    {
+                        if (reader.BaseStream.Length == shade.Length * 2L)
+                        {
+                            for (Int32 i = 0; i < shade.Length; i++)
+                            {
+                                shade[i] = reader.ReadUInt16();
+                            }
+                            shadingDataLoaded = true;
+                        }
+                        else if (reader.BaseStream.Length == 1052676)
+                        {
+                            fixed (UInt16* shadeInfo = shade)
+                            {
+                                shadingDataLoaded = WBHelper.ReadWBFactorsFromFile(reader, imageWidth, imageHeight, shadeInfo);
+                            }
+                        }
+                    }
+                }
+            }
+            if (shadingDataLoaded)
+            {
+                Module1.shadeArray = shade;
+            }
+            else if (!suppressAdvancedCalibrationErrorMessage)
+            {
+                MessageBox.Show("The advanced calibration file " + wilFilePath + " is missing or damaged. Images are not shade corrected.", "Advanced Calibration");
+            }
+        }
+
+        /// <summary>
+        /// Shading calibration on a white target. A frame with the lights off gives the black
+        /// level, one with them on the white reference; each pixel's gain brings its white level
+        /// above black to the frame's mean. The gains are saved to wilFilePath and loaded, and the
+        /// black level is returned.
+        /// </summary>
+        public unsafe Int32 WhiteBalanceCalibration(String wilFilePath, String oldWilFilePath)
+        {
+            Byte[] dark, white;
+            inShadingCalibration = true;
+            useShadingCorrection = false;
+            try
+            {
+                dark = CaptureCalibrationFrame(false);
+                white = CaptureCalibrationFrame(true);
+            }
+            finally
+            {
+                inShadingCalibration = false;
+            }
+
+            Int64 sum = 0;
+            foreach (Byte value in dark)
+            {
+                sum += value;
+            }
+            Int32 black = (Int32)((sum + dark.Length / 2) / Math.Max(dark.Length, 1));
+            sum = 0;
+            foreach (Byte value in white)
+            {
+                sum += Math.Max(value - black, 0);
+            }
+            Double mean = (Double)sum / Math.Max(white.Length, 1);
+
+            UInt16[] gains = new UInt16[white.Length];
+            for (Int32 i = 0; i < white.Length; i++)
+            {
+                gains[i] = (UInt16)Math.Min(Math.Round(mean * 256.0 / Math.Max(white[i] - black, 1)), 65535.0);
+            }
+            fixed (UInt16* shadeInfo = gains)
+            {
+                WBHelper.SaveLegacyWBFactorsToFile(wilFilePath, imageWidth, imageHeight, shadeInfo);
+            }
+            LoadShadeArrayFromFile(wilFilePath, oldWilFilePath);
+            return black;
+        }
+
+        private Byte[] CaptureCalibrationFrame(Boolean turnOnLights)
+        {
+            if (FncCaptureImage != null)
+            {
+                FncCaptureImage(turnOnLights);
+            }
+            if (CaptureImage(1) != 0)
+            {
+                throw new Exception("Image capture failed during the advanced calibration.");
+            }
+            Byte[] frame = new Byte[imageWidth * imageHeight];
+            Marshal.Copy(GetImageMem(), frame, 0, frame.Length);
+            return frame;
         }
         #endregion
 
