@@ -81,7 +81,7 @@ namespace HardwareWizard
 						deviceList.Add(theDevice);
 					}
 					int i = 0;
-					foreach (Device theDevice in deviceList)
+					foreach (Device theDevice in deviceList.ToArray())
 					{
 						ManagementObjectSearcher searcher = new ManagementObjectSearcher("select * from Win32_PnPEntity where deviceid=@DevicePath");  // Format: USB\VID_xxx&PID_xxx\Serial Number
 						// DeviceID keeps the untrimmed Dependent path, while DevicePath is reduced
