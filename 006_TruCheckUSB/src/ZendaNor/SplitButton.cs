@@ -3,7 +3,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 
-namespace ZendaNor
+namespace TruCheckUSB
 {
     /// <summary>
     /// A button with two clickable parts, each bound to its own command and raising its own
