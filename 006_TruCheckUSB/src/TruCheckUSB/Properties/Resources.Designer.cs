@@ -50,7 +50,7 @@ namespace TruCheckUSB.Properties {
         internal static System.Drawing.Bitmap MoveIcon {
             get {
                 object obj = ResourceManager.GetObject("MoveIcon", resourceCulture);
-                return new System.Drawing.Bitmap(new System.IO.MemoryStream((byte[])(obj)));
+                return ((System.Drawing.Bitmap)(obj));
             }
         }
     }
