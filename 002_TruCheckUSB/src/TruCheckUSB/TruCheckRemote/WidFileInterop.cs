@@ -13,9 +13,7 @@ namespace TruCheckUSB.TruCheckRemote
 		{
 			System.IntPtr verComb;
 			verComb = System.Runtime.InteropServices.Marshal.StringToHGlobalAnsi(ver);
-			// ToInt32 truncates pointers in a 64-bit process, so this code assumes a 32-bit
-			// process.
-			sbyte* verR = (sbyte*)verComb.ToInt32();
+			sbyte* verR = (sbyte*)verComb.ToPointer();
 			TruCheckUSB.TruCheckRemote.TruCheckUSBLaser.Module1.setWidFileVersion(verR);
 			Marshal.FreeHGlobal(new System.IntPtr(verR));
 		}
@@ -29,9 +27,9 @@ namespace TruCheckUSB.TruCheckRemote
 			System.IntPtr widFname;
 			System.IntPtr fileToCopy;
 			widFname = Marshal.StringToHGlobalAnsi(widFilename);
-			sbyte* cWidFname = (sbyte*)widFname.ToInt32();
+			sbyte* cWidFname = (sbyte*)widFname.ToPointer();
 			fileToCopy = Marshal.StringToHGlobalAnsi(fileToAdd);
-			sbyte* cFileSpec = (sbyte*)fileToCopy.ToInt32();
+			sbyte* cFileSpec = (sbyte*)fileToCopy.ToPointer();
 
 			int addFileRet = TruCheckUSB.TruCheckRemote.TruCheckUSBLaser.Module1.addFileToWid(newFile, cWidFname, cFileSpec);
 			// These frees are skipped if addFileToWid throws, and the copies then stay allocated.

@@ -41,7 +41,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                 e = 0.0; //CUTOFF_CASE
             }
            
-            return ((short)((Mo + 1) * 30.6001) + (short)((Yr + 4716) * 365.25) + Day + e - 1524.5 - 2400000.5);
+            return ((short)((Mo + 1) * 30.6001) + (int)((Yr + 4716) * 365.25) + Day + e - 1524.5 - 2400000.5);
         }
 
 

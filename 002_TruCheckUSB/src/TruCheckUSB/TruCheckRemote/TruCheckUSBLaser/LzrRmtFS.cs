@@ -1,11 +1,10 @@
-using TruCheckUSB.TruCheckDataTypes;
 using System;
 using System.Windows.Forms;
 
 
 namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
 {
-    class LzrRmtFS : IDisposable
+    partial class LzrRmtFS : IDisposable
     {
         public bool m_bInit;
         WFSFatRecord m_hOpenFatRec;

@@ -1,4 +1,3 @@
-using TruCheckUSB.TruCheckDataTypes;
 
 using CyUSB;
 

@@ -777,8 +777,21 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             ThreadPool.QueueUserWorkItem(this.eventWorkItem, ScanCompletedState);
         }
       }
+      /// <summary>
+      /// Reads the remote's answers and events from ep1In and hands each to mRcvdCDB, until
+      /// ep1ThreadExitEvent is set.
+      /// </summary>
       private void ProcessEP1DataThread()
       {
+        var hBuf = new byte[4096];
+        while (!this.ep1ThreadExitEvent.WaitOne(0))
+        {
+          var len = hBuf.Length;
+          if (this.ep1In.XferData(ref hBuf, ref len) && (0 < len))
+          {
+            this.mRcvdCDB(hBuf, len);
+          }
+        }
       }
 
       /// <summary>
@@ -979,9 +992,9 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         int xferLength = hXmitByteArray.Length;
         try
         {
-          // In SPECTROMETER mode the bytes go out on ep1Out. If ep1Out is null, the call falls
-          // through to the emulated path below.
-          if (this.ep2DataSource == EP2DATASRC.SPECTROMETER)
+          // With the remote hardware as source the bytes go out on ep1Out. If ep1Out is null, the
+          // call falls through to the emulated path below.
+          if (this.ep2DataSource == EP2DATASRC.TRU_RMT_HDW)
           {
             if (null != this.ep1Out)
             {

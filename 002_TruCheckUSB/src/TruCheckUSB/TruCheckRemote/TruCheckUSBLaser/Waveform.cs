@@ -1,5 +1,4 @@
 using System.Resources;
-using TruCheckUSB.TruCheckDataTypes;
 using System;
 using System.Windows.Forms;
 
