@@ -15,7 +15,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
     {
         /// <summary>
         /// The unit for the remote hDevice, or the debug unit when hDevice is null: that one has no
-        /// endpoints, and its scans are replayed from the stream mSetupPrgrmrDebug sets.
+        /// endpoints, so SendBytes emulates the remote, replaying scans from the stream
+        /// mSetupPrgrmrDebug sets.
         /// </summary>
         private TruRemoteControl(CyUSBDevice hDevice)
         {
@@ -25,8 +26,6 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             this.opCodeToWaitFor = -1;
             this.m_TruLaserFS = new LzrRmtFS();
             this.rConfig = new RemoteConfiguration();
-            this.rConfig.mCSObj = this;
-            this.rConfig.m_hDevUSB = hDevice;
             this.rConfig.m_hFiles = new eeproms();
             this.sBuilder = new ScanBuilder();
             this.ep2XferBufs = Queue.Synchronized(new Queue());
@@ -41,10 +40,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             this.ep2ThreadReadyEvent = new ManualResetEvent(false);
             this.ep2DataThreadExitEvent = new ManualResetEvent(false);
             this.ep2DataThreadReadyEvent = new ManualResetEvent(false);
-            this.ep2DataSource = EP2DATASRC.WID;
             if (null != hDevice)
             {
-                this.ep2DataSource = EP2DATASRC.TRU_RMT_HDW;
                 this.ep1Out = hDevice.BulkOutEndPt;
                 this.ep1In = hDevice.BulkInEndPt;
                 // Short reads, so that the reader sees ep1ThreadExitEvent soon after it is set.
