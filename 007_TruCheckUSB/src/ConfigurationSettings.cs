@@ -4,7 +4,8 @@ namespace TruCheckUSB
 
     /// <summary>
     /// Starts at 70, where TwoD ends (EndOfTwoD is 70), so the three option enums share one ushort
-    /// id space without overlap. The last member, useContinuousGrade, is 70 + 21 = 91.
+    /// id space without overlap. useContinuousGrade is 70 + 21 = 91; the members after it go on
+    /// from 92.
     /// </summary>
     public enum Global : ushort
     {
@@ -30,6 +31,8 @@ namespace TruCheckUSB
         AppendSummaryFilename,
         ActiveContext,
         useContinuousGrade,                                         // 91
+        AutomaticPrint,
+        StripPrinterName,
     }
 
     /// <summary>
@@ -160,6 +163,45 @@ namespace TruCheckUSB
         Dome,
         DomeDPM,
         None,
+        // The 19 slots of the calibration table (RemoteCalibration) as the colour-light heads
+        // name them: the same indexes 0 to 18 as the members above.
+        DPM_ULTRAVIOLET_ON_OFF = 0,
+        WET_ULTRAVIOLET_ON_OFF,
+        DPM_BLUE_ON_OFF,
+        DPM_ORANGE_ON_OFF,
+        DPM_RED_ON_OFF,
+        DPM_RED_TO_WHITE_ON_OFF,
+        DPM_RED_TO_BLUE_ON_OFF,
+        DPM_WHITE_TO_RED_ON_OFF,
+        DPM_WHITE_ON_OFF,
+        WET_BLUE_ON_OFF,
+        WET_ORANGE_ON_OFF,
+        WET_RED_ON_OFF,
+        WET_RED_TO_WHITE_ON_OFF,
+        WET_RED_TO_BLUE_ON_OFF,
+        WET_WHITE_TO_RED_ON_OFF,
+        WET_WHITE_ON_OFF,
+        COAXIAL_ON_OFF,
+        DPM_AMBIENT_ON_OFF,
+        WET_AMBIENT_ON_OFF,
+        // Slots of the medium-lighting heads; they go on after None.
+        DpmMed = 20,
+        MediumUV,
+        DpmMedUv,
+        MediumIR,
+        DpmMedIr,
+        MediumFront,
+        DpmMedFront,
+        MediumSide,
+        DpmMedSide,
+        MediumWhite,
+        DpmMedWhite,
+        MediumRed,
+        DpmMedRed,
+        MediumGreen,
+        DpmMedGreen,
+        MedTruMaster,
+        DpmMedTruMaster,
     }
     public enum SelectedLighting
     {
@@ -173,14 +215,57 @@ namespace TruCheckUSB
         West,
         TopSpecular,
         Dome,
-        None
+        None,
+        AutoLightSelect,
+        AllLightsOn,
+        AllOffExcept_D_D1_OD,
+        AllOffExcept_D1_OD,
+        AllOffExcept_D,
+        AllOffExcept_D1,
+        AllOffExcept_OD,
+        AllOffExcept_VD2,
+        AllOffExcept_OL,
+        AllOffExcept_CU,
+        Optimize_EQ,
+        Normal,
+        DPM,
+        Focus,
+        Front,
+        Side,
+        Offaxis,
+        RedOffAxis,
+        TruMaster,
+        ULTRAVIOLET,
+        BLUE,
+        ORANGE,
+        RED,
+        RED_TO_WHITE,
+        RED_TO_BLUE,
+        WHITE_TO_RED,
+        WHITE,
+        COAXIAL,
+        AMBIENT,
+        Green,
+        IR,
+        Full,
+        LEDTop,
+        UVLP,
+        UVBP,
+        UVSP,
+        Coax380,
+        Coax395
     }
     public enum ImageType
     {
         Original,
         BW,
         Blurred,
-        Srp
+        Srp,
+        VIDEO_IMAGE,
+        Image20Raw,
+        NormalReport,
+        DiagReport,
+        Decode
     }
     internal enum ReportDetailLevel
     {
@@ -202,5 +287,50 @@ namespace TruCheckUSB
         /// Sentinel (7) after the last real spec. Keep it last when adding specs.
         /// </summary>
         LastMilSpecNumber
+    }
+
+    // The engine's option codes that ContextSettings checks its fields against.
+    // contextMatrix is the context at index 0 (SystemSettings.ContextType.Context1D): Validate
+    // clears its 2D flags, and a laser allows only it.
+    internal enum ContextTypes
+    {
+        contextMatrix = 0,
+        contextLinear = 1
+    }
+
+    // Same values as UserSettings.UPCSupplementMode (1 is auto, either supplement).
+    internal enum UPC_Supp_Types : sbyte
+    {
+        UPCsupp_None = 0,
+        UPCsupp_Both = 1,
+        UPCsupp_E2 = 2,
+        UPCsupp_E5 = 5
+    }
+
+    // Same values as UserSettings.I25ITF14Mode.
+    internal enum I25_ITF14 : sbyte
+    {
+        I25_CHRoff = 0,
+        I25_CHRon = 1
+    }
+
+    // rssNameSelect: 0 when the RSS-14 name is chosen, 1 (the default) otherwise.
+    internal enum RSS_EXKExp : sbyte
+    {
+        RSS_EXP = 0,
+        RSS_XK_EXP = 1
+    }
+
+    internal enum MSI_Mode : sbyte
+    {
+        Msi_autoDetect = 0
+    }
+
+    // Same values as UserSettings.GS1DataParsingMode (0 none, 2 always, 3 auto).
+    internal enum UccMode
+    {
+        UCC_ECC200 = 0,
+        UCC_DataMatrix = 2,
+        UCC_Autodetect = 3
     }
 }

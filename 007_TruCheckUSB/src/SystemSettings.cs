@@ -48,7 +48,13 @@ namespace TruCheckUSB
             Foil2 = 5,
             Ptp1 = 7,
             Ptp2 = 8,
-            LaserMarker = 9
+            LaserMarker = 9,
+            unidirectional,
+            multidirectional,
+            DiamondTel,
+            TriplePass,
+            diamond_robot,
+            diamond_robot_reverse
         } ;
 
 
@@ -867,9 +873,9 @@ namespace TruCheckUSB
         {
             _csArray = new ContextSettings[2];
             _csArray[0] = new ContextSettings();
-            _csArray[0].contextType = ContextType.Context1D;
+            _csArray[0].contextType = (int)ContextType.Context1D;
             _csArray[1] = new ContextSettings();
-            _csArray[1].contextType = ContextType.Context2D;
+            _csArray[1].contextType = (int)ContextType.Context2D;
             fileNameComponents = new List<string>();
             potSettings = new int[4];
             remindToCal = 0;
@@ -1179,7 +1185,7 @@ namespace TruCheckUSB
             if (_csArray[0] == null)
             {
                 _csArray[0] = new ContextSettings();
-                _csArray[0].contextType = ContextType.Context1D;
+                _csArray[0].contextType = (int)ContextType.Context1D;
                 _csArray[0].verifyRss = true;
                 _csArray[0].printGrid = true;
                 _csArray[0].printTrad = true;
@@ -1188,7 +1194,7 @@ namespace TruCheckUSB
             if (_csArray[1] == null)
             {
                 _csArray[1] = new ContextSettings();
-                _csArray[1].contextType = ContextType.Context2D;
+                _csArray[1].contextType = (int)ContextType.Context2D;
                 _csArray[1].verifyDmx = true;
             }
 
@@ -1700,12 +1706,12 @@ namespace TruCheckUSB
                     if (_csArray[0] == null)
                     {
                         _csArray[0] = new ContextSettings();
-                        _csArray[0].contextType = ContextType.Context1D;
+                        _csArray[0].contextType = (int)ContextType.Context1D;
                     }
                     if (_csArray[1] == null)
                     {
                         _csArray[1] = new ContextSettings();
-                        _csArray[1].contextType = ContextType.Context2D;
+                        _csArray[1].contextType = (int)ContextType.Context2D;
                     }
                 }
 

@@ -126,6 +126,22 @@ namespace TruCheckUSB
         }
 
         /// <summary>
+        /// The same definitions without a description, or without bounds and description.
+        /// </summary>
+        public TCSetting(OneD id, Object defaultValue, Object minValue, Object maxValue) :
+            this(id, defaultValue, minValue, maxValue, null) { }
+
+        public TCSetting(OneD id, Object defaultValue) : this(id, defaultValue, null, null, null) { }
+
+        public TCSetting(TwoD id, Object defaultValue, Object minValue, Object maxValue) :
+            this(id, defaultValue, minValue, maxValue, null) { }
+
+        public TCSetting(Global id, Object defaultValue, Object minValue, Object maxValue) :
+            this(id, defaultValue, minValue, maxValue, null) { }
+
+        public TCSetting(Global id, Object defaultValue) : this(id, defaultValue, null, null, null) { }
+
+        /// <summary>
         /// Basic equals override. Will compare either TCSetting's ID or a Number.
         /// </summary>
         /// <param name="obj"></param>

@@ -215,16 +215,16 @@ namespace TruCheckMulti
                 {
                     switch (currentSystemSettings.ImageRotation)
                     {
-                        case TruCheckUSB.SystemSettings.ImageRotations.Normal:
+                        case TruCheckUSB.SystemSettings.ImageRotations.None:
                             this.resultsImageBorder.LayoutTransform = new ScaleTransform(1, 1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_X_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipX:
                             this.resultsImageBorder.LayoutTransform = new ScaleTransform(-1, 1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_Y_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipY:
                             this.resultsImageBorder.LayoutTransform = new ScaleTransform(1, -1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_Both_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipXY:
                             this.resultsImageBorder.LayoutTransform = new ScaleTransform(-1, -1, 0, 0);
                             break;
                         default:
@@ -412,16 +412,16 @@ namespace TruCheckMulti
                 {
                     switch (currentSystemSettings.ImageRotation)
                     {
-                        case TruCheckUSB.SystemSettings.ImageRotations.Normal:
+                        case TruCheckUSB.SystemSettings.ImageRotations.None:
                             this.selectionControl.LayoutTransform = new ScaleTransform(1, 1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_X_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipX:
                             this.selectionControl.LayoutTransform = new ScaleTransform(-1, 1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_Y_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipY:
                             this.selectionControl.LayoutTransform = new ScaleTransform(1, -1, 0, 0);
                             break;
-                        case TruCheckUSB.SystemSettings.ImageRotations.Image_Flipped_Both_Axis:
+                        case TruCheckUSB.SystemSettings.ImageRotations.FlipXY:
                             this.selectionControl.LayoutTransform = new ScaleTransform(-1, -1, 0, 0);
                             break;
                     }
@@ -1405,7 +1405,7 @@ namespace TruCheckMulti
 
                 winSymInfo.ShowDialog(areaIndex, this.zendaNor,
                     this.selectionControl.SelectedAreaSettings, normalImage, diagImage, decImage,
-                    this.selectionControl.GetSelectionsList(TruCheckUSB.SystemSettings.ImageRotations.Normal)[areaIndex]);
+                    this.selectionControl.GetSelectionsList(TruCheckUSB.SystemSettings.ImageRotations.None)[areaIndex]);
                 winSymInfo = null;
             }
         }

@@ -45,7 +45,7 @@ namespace TruCheckMulti {
             settings = areaSettings;
             // The context has to be set before UpdateFormBasedOnSettings runs. Only decodeType 1
             // selects the DataMatrix context.
-            settings.activeContext = zendaNor.SelectedAreas[symbolID].decodeType == 1 ? SystemSettings.ContextType.DataMatrix : SystemSettings.ContextType.NonDataMatrix;
+            settings.activeContext = zendaNor.SelectedAreas[symbolID].decodeType == 1 ? SystemSettings.ContextType.Context2D : SystemSettings.ContextType.Context1D;
 
             // Milspec text initially visible, changes label content and grid position/size
             isMilTextVisible = true;
@@ -131,7 +131,7 @@ namespace TruCheckMulti {
             transHTML.ExecTranslateHTML(dataDetailGrid, zendaNor.report.DataDetails());
             transHTML.ExecTranslateHTML(generalCharGrid, zendaNor.report.GeneralCharacteristics());
             transHTML.ExecTranslateHTML(advancedDetailGrid, zendaNor.report.AdvancedDetails());
-            lastImage = ImageType.Enhanced;
+            lastImage = ImageType.Original;
 
             toolBarBtn4.IsChecked = true;
             isGridEnabled = true;
@@ -194,7 +194,7 @@ namespace TruCheckMulti {
             // alone because ResetFields has already collapsed it.
             if (zendaNor.ActiveRemoteType == TruCheckRemote.RemoteType.LaserModule1500)
             {
-                settings.activeContext = SystemSettings.ContextType.DataMatrix;
+                settings.activeContext = SystemSettings.ContextType.Context2D;
             }
             else
             {
@@ -202,7 +202,7 @@ namespace TruCheckMulti {
                 toolBarBtn3.IsChecked = false;
                 toolBarBtn4.IsChecked = false;
                 // Exactly one image-mode button shows as pressed, the one matching lastImage.
-                toolBarBtn5.IsChecked = (lastImage == ImageType.Enhanced);
+                toolBarBtn5.IsChecked = (lastImage == ImageType.Original);
                 toolBarBtn6.IsChecked = (lastImage == ImageType.BW);
                 toolBarBtn7.IsChecked = (lastImage == ImageType.Blurred);
 
@@ -253,19 +253,19 @@ namespace TruCheckMulti {
                 }
                 else if (settings.printMil130Grade) {
                     // A lastMilSpec not listed here keeps whatever text the labels already had.
-                    if (settings.lastMilSpec == MilStandardSpec.Mil130l) {
+                    if (settings.lastMilSpec == MilStandardSpec.MilSpecL) {
                         lblDataFormat.Content = "MIL-130L Format Grade";
                         lblAcceptance.Content = "MIL-130L Acceptance Criteria";
-                    } else if (settings.lastMilSpec == MilStandardSpec.Mil130lC1) {
+                    } else if (settings.lastMilSpec == MilStandardSpec.MilSpecLChange1) {
                         lblDataFormat.Content = "MIL-130L (Change 1) Format Grade";
                         lblAcceptance.Content = "MIL-130L (Change 1) Acceptance Criteria";
-                    } else if (settings.lastMilSpec == MilStandardSpec.Mil130m) {
+                    } else if (settings.lastMilSpec == MilStandardSpec.MilSpecM) {
                         lblDataFormat.Content = "MIL-130M Format Grade";
                         lblAcceptance.Content = "MIL-130M Acceptance Criteria";
-                    } else if (settings.lastMilSpec == MilStandardSpec.Mil130mC1) {
+                    } else if (settings.lastMilSpec == MilStandardSpec.MilSpecMChange1) {
                         lblDataFormat.Content = "MIL-130M (Change 1) Format Grade";
                         lblAcceptance.Content = "MIL-130M (Change 1) Acceptance Criteria";
-                    } else if (settings.lastMilSpec == MilStandardSpec.Mil130n) {
+                    } else if (settings.lastMilSpec == MilStandardSpec.MilSpecN) {
                         lblDataFormat.Content = "MIL-130N Format Grade";
                         lblAcceptance.Content = "MIL-130N Acceptance Criteria";
                     }
@@ -402,7 +402,7 @@ namespace TruCheckMulti {
                     // other two are released. A mask of 0x0 draws the image without any overlay.
                     toolBarBtn5.IsChecked = true;
                     if (toolBarBtn5.IsChecked) {
-                        lastImage = ImageType.Enhanced;
+                        lastImage = ImageType.Original;
                         if (isGridEnabled) {
                             zendaNor.ShowDiagnosticImage(lastImage, enlarge, showGrid, symbolID);
                         } else {

@@ -38,7 +38,7 @@ namespace TruCheckUSB {
         string xlsFileName;
         string operatorNum;
         string prevSymbology = null;
-        ImageType lastImage = ImageType.Actual;
+        ImageType lastImage = ImageType.Original;
         ZendaNor zendaNor = null;
         SystemSettings currentSystemSettings = null;
         Excel.Range activeCell;
@@ -286,8 +286,8 @@ namespace TruCheckUSB {
 
                 // The laser remote works in 1D only, so both the control and the settings are
                 // forced to Normal1D.
-                zendaNor.SetSettingsContext(SystemSettings.ContextType.Normal1D);
-                currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                zendaNor.SetSettingsContext(SystemSettings.ContextType.Context1D);
+                currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                 isGridEnabled = toolBarBtn4.IsChecked;
             } else {
                 toolBarBtn4.DropDownPartVisible = Visibility.Visible;
@@ -318,8 +318,8 @@ namespace TruCheckUSB {
                 // Grid and image-mode checks are restored from showGrid and lastImage, so a remote
                 // change keeps the last view.
                 toolBarBtn4.IsChecked = (showGrid == 0) ? false : true;
-                toolBarBtn5.IsChecked = (lastImage == ImageType.Actual);
-                toolBarBtn6.IsChecked = (lastImage == ImageType.BlackAndWhite);
+                toolBarBtn5.IsChecked = (lastImage == ImageType.Original);
+                toolBarBtn6.IsChecked = (lastImage == ImageType.BW);
                 toolBarBtn7.IsChecked = (lastImage == ImageType.Blurred);
                 isGridEnabled = toolBarBtn4.IsChecked;
                 toolBarBtn3.NormalImage = "Resources/tbEnlarge_off.png";
@@ -424,10 +424,10 @@ namespace TruCheckUSB {
                     btn1D.IsChecked = !btn2D.IsChecked;
                     chkBox1D.IsChecked = !chkBox2D.IsChecked;
                     if ((chkBox2D.IsChecked == true) && (chkBox2D.IsChecked != null)) {
-                        currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                        currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                         currentSystemSettings.currentMode = 2;
                     } else {
-                        currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                        currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                         currentSystemSettings.currentMode = 1;
                     }
                     zendaNor.SetSettingsContext(currentSystemSettings.activeContext);
@@ -708,15 +708,15 @@ namespace TruCheckUSB {
                     }
                     // Need to do these things regardless of old checkbox state.
                     if (chkBox1D.IsChecked == true) {
-                        currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
-                        zendaNor.SetSettingsContext(SystemSettings.ContextType.Normal1D);
+                        currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
+                        zendaNor.SetSettingsContext(SystemSettings.ContextType.Context1D);
                     }
-                    if ((currentSystemSettings.activeContext != SystemSettings.ContextType.Normal1D)
+                    if ((currentSystemSettings.activeContext != SystemSettings.ContextType.Context1D)
                         || (chkBox1D.IsChecked == false))
                     {
                         chkBox1D.IsChecked = true;
-                        currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
-                        zendaNor.SetSettingsContext(SystemSettings.ContextType.Normal1D);
+                        currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
+                        zendaNor.SetSettingsContext(SystemSettings.ContextType.Context1D);
                         zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
                         UpdateFormBasedOnSettings(true);
                     } else {
@@ -737,9 +737,9 @@ namespace TruCheckUSB {
                             btn1D.IsChecked = !btn2D.IsChecked;
                             chkBox1D.IsChecked = !chkBox2D.IsChecked;
                             if (chkBox2D.IsChecked == true) {
-                                currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                                currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                             } else {
-                                currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                                currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                             }
                             zendaNor.SetSettingsContext(currentSystemSettings.activeContext);
                             zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
@@ -757,14 +757,14 @@ namespace TruCheckUSB {
                             chkBox1D.IsChecked = !chkBox2D.IsChecked;
                         }
                         if (chkBox2D.IsChecked == true) {
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
-                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
+                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                         }
-                        if ((currentSystemSettings.activeContext != SystemSettings.ContextType.Inspecting2D)
+                        if ((currentSystemSettings.activeContext != SystemSettings.ContextType.Context2D)
                             || (chkBox2D.IsChecked == false)) {
                             chkBox2D.IsChecked = true;
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
-                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
+                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                             zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
                             UpdateFormBasedOnSettings(true);
                         } else {
@@ -773,7 +773,7 @@ namespace TruCheckUSB {
                             // Settings_Click may reload the settings, so the 2D context is applied
                             // again afterwards when averaged angles are on.
                             if (currentSystemSettings.enableAvgAngles)
-                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                         }
                     }
                     zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
@@ -843,7 +843,7 @@ namespace TruCheckUSB {
                     toolBarBtn5.IsChecked = true;
                     if (toolBarBtn5.IsChecked) {
                         if (!IsLaserActive()) {
-                            lastImage = ImageType.Actual;
+                            lastImage = ImageType.Original;
                             if (isGridEnabled) {
                                 // If we have some decoded word, the buttons state is important, and we need to retain them.
                                 zendaNor.ShowDiagnosticImage(lastImage, Convert.ToBoolean(toolBarBtn3.IsChecked), showGrid);
@@ -870,7 +870,7 @@ namespace TruCheckUSB {
                     toolBarBtn6.IsChecked = true;
                     if (toolBarBtn6.IsChecked) {
                         if (!IsLaserActive()) {
-                            lastImage = ImageType.BlackAndWhite;
+                            lastImage = ImageType.BW;
                             if (isGridEnabled) {
                                 zendaNor.ShowDiagnosticImage(lastImage, Convert.ToBoolean(toolBarBtn3.IsChecked), showGrid);
                             } else {
@@ -932,7 +932,7 @@ namespace TruCheckUSB {
                     }
 
                     if (okToLight) {
-                        currentSystemSettings.lastSelectedLights = SelectedLighting.SideToSideClear;
+                        currentSystemSettings.lastSelectedLights = SelectedLighting.Q45;
                         zendaNor.SetLighting(currentSystemSettings.lastSelectedLights);
                     }
                     // Runs whether or not the password was accepted, so a refused change puts the
@@ -945,7 +945,7 @@ namespace TruCheckUSB {
                         okToLight = VerifyUserPassword();
                     }
                     if (okToLight) {
-                        currentSystemSettings.lastSelectedLights = SelectedLighting.Diffused30Q;
+                        currentSystemSettings.lastSelectedLights = SelectedLighting.Q30;
                         zendaNor.SetLighting(currentSystemSettings.lastSelectedLights);
                     }
                     ResetLightingButtons();
@@ -956,7 +956,7 @@ namespace TruCheckUSB {
                         okToLight = VerifyUserPassword();
                     }
                     if (okToLight) {
-                        currentSystemSettings.lastSelectedLights = SelectedLighting.Diffused30TEW;
+                        currentSystemSettings.lastSelectedLights = SelectedLighting.EastWest;
                         zendaNor.SetLighting(currentSystemSettings.lastSelectedLights);
                     }
                     ResetLightingButtons();
@@ -967,7 +967,7 @@ namespace TruCheckUSB {
                         okToLight = VerifyUserPassword();
                     }
                     if (okToLight) {
-                        currentSystemSettings.lastSelectedLights = SelectedLighting.Diffused30TNS;
+                        currentSystemSettings.lastSelectedLights = SelectedLighting.NorthSouth;
                         zendaNor.SetLighting(currentSystemSettings.lastSelectedLights);
                     }
                     ResetLightingButtons();
@@ -978,7 +978,7 @@ namespace TruCheckUSB {
                         okToLight = VerifyUserPassword();
                     }
                     if (okToLight) {
-                        currentSystemSettings.lastSelectedLights = SelectedLighting.DiffusedDomeOff;
+                        currentSystemSettings.lastSelectedLights = SelectedLighting.TopSpecular;
                         zendaNor.SetLighting(currentSystemSettings.lastSelectedLights);
                     }
                     ResetLightingButtons();
@@ -1011,19 +1011,19 @@ namespace TruCheckUSB {
             btnSet30TNS.IsChecked = false;
             btnSetDome.IsChecked = false;
             switch (currentSystemSettings.lastSelectedLights) {
-                case SelectedLighting.SideToSideClear:
+                case SelectedLighting.Q45:
                     btnSet45Q.IsChecked = true;
                     break;
-                case SelectedLighting.Diffused30Q:
+                case SelectedLighting.Q30:
                     btnSet30Q.IsChecked = true;
                     break;
-                case SelectedLighting.Diffused30TNS:
+                case SelectedLighting.NorthSouth:
                     btnSet30TNS.IsChecked = true;
                     break;
-                case SelectedLighting.Diffused30TEW:
+                case SelectedLighting.EastWest:
                     btnSet30TEW.IsChecked = true;
                     break;
-                case SelectedLighting.DiffusedDomeOff:
+                case SelectedLighting.TopSpecular:
                     btnSet90.IsChecked = true;
                     break;
                 case SelectedLighting.Dome:
@@ -1070,9 +1070,9 @@ namespace TruCheckUSB {
                     chkBox1D.IsChecked = false;
                     btn2D.IsChecked = false;
                     chkBox2D.IsChecked = false;
-                    if (currentSystemSettings.activeContext == SystemSettings.ContextType.Normal1D)
+                    if (currentSystemSettings.activeContext == SystemSettings.ContextType.Context1D)
                         currentSystemSettings.currentMode = 1;
-                    else if (currentSystemSettings.activeContext == SystemSettings.ContextType.Inspecting2D)
+                    else if (currentSystemSettings.activeContext == SystemSettings.ContextType.Context2D)
                         currentSystemSettings.currentMode = 2;
 
                     if ((currentSystemSettings.currentMode & 1) == 1) {
@@ -1099,7 +1099,7 @@ namespace TruCheckUSB {
 
                 // The emulation mode row is shown only for a camera remote in the 1D context with
                 // laser emulation allowed. Unlisted simulation values display as None.
-                if (!currentSystemSettings.allowLaserEmulation || (currentSystemSettings.activeContext == SystemSettings.ContextType.Inspecting2D) || IsLaserActive()) {
+                if (!currentSystemSettings.allowLaserEmulation || (currentSystemSettings.activeContext == SystemSettings.ContextType.Context2D) || IsLaserActive()) {
                     tbLaserEmulationMode.Visibility = Visibility.Hidden;
                     lblLaserEmulationMode.Visibility = Visibility.Hidden;
                 } else {
@@ -1107,23 +1107,23 @@ namespace TruCheckUSB {
                     lblLaserEmulationMode.Visibility = Visibility.Visible;
                     if (zendaNor.StringResources == null) {
                         switch (currentSystemSettings.LaserSimulation) {
-                            case SystemSettings.LaserSimulations.laserSimNone: default: tbLaserEmulationMode.Text = "None"; break;
-                            case SystemSettings.LaserSimulations.laserSimFoil1: tbLaserEmulationMode.Text = "Foil 1"; break;
-                            case SystemSettings.LaserSimulations.laserSimFoil2: tbLaserEmulationMode.Text = "Foil 2"; break;
-                            case SystemSettings.LaserSimulations.laserSimLaserMarking: tbLaserEmulationMode.Text = "Laser Marking"; break;
-                            case SystemSettings.LaserSimulations.laserSimPaper: tbLaserEmulationMode.Text = "Paper"; break;
-                            case SystemSettings.LaserSimulations.laserSimPTP1: tbLaserEmulationMode.Text = "PTP 1"; break;
-                            case SystemSettings.LaserSimulations.laserSimPTP2: tbLaserEmulationMode.Text = "PTP 2"; break;
+                            case SystemSettings.LaserSimulations.None: default: tbLaserEmulationMode.Text = "None"; break;
+                            case SystemSettings.LaserSimulations.Foil1: tbLaserEmulationMode.Text = "Foil 1"; break;
+                            case SystemSettings.LaserSimulations.Foil2: tbLaserEmulationMode.Text = "Foil 2"; break;
+                            case SystemSettings.LaserSimulations.LaserMarker: tbLaserEmulationMode.Text = "Laser Marking"; break;
+                            case SystemSettings.LaserSimulations.Paper: tbLaserEmulationMode.Text = "Paper"; break;
+                            case SystemSettings.LaserSimulations.Ptp1: tbLaserEmulationMode.Text = "PTP 1"; break;
+                            case SystemSettings.LaserSimulations.Ptp2: tbLaserEmulationMode.Text = "PTP 2"; break;
                         }
                     } else {
                         switch (currentSystemSettings.LaserSimulation) {
-                            case SystemSettings.LaserSimulations.laserSimNone: default: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimNone"]; break;
-                            case SystemSettings.LaserSimulations.laserSimFoil1: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimFoil1"]; break;
-                            case SystemSettings.LaserSimulations.laserSimFoil2: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimFoil2"]; break;
-                            case SystemSettings.LaserSimulations.laserSimLaserMarking: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimLaserMarking"]; break;
-                            case SystemSettings.LaserSimulations.laserSimPaper: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPaper"]; break;
-                            case SystemSettings.LaserSimulations.laserSimPTP1: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPTP1"]; break;
-                            case SystemSettings.LaserSimulations.laserSimPTP2: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPTP2"]; break;
+                            case SystemSettings.LaserSimulations.None: default: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimNone"]; break;
+                            case SystemSettings.LaserSimulations.Foil1: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimFoil1"]; break;
+                            case SystemSettings.LaserSimulations.Foil2: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimFoil2"]; break;
+                            case SystemSettings.LaserSimulations.LaserMarker: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimLaserMarking"]; break;
+                            case SystemSettings.LaserSimulations.Paper: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPaper"]; break;
+                            case SystemSettings.LaserSimulations.Ptp1: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPTP1"]; break;
+                            case SystemSettings.LaserSimulations.Ptp2: tbLaserEmulationMode.Text = (string)zendaNor.StringResources["laserSimPTP2"]; break;
                         }
                     }
                 }
@@ -1136,19 +1136,19 @@ namespace TruCheckUSB {
                 btnSet30TNS.IsChecked = false;
                 btnSetDome.IsChecked = false;
                 switch (currentSystemSettings.lastSelectedLights) {
-                    case SelectedLighting.SideToSideClear:
+                    case SelectedLighting.Q45:
                         btnSet45Q.IsChecked = true;
                         break;
-                    case SelectedLighting.Diffused30Q:
+                    case SelectedLighting.Q30:
                         btnSet30Q.IsChecked = true;
                         break;
-                    case SelectedLighting.Diffused30TEW:
+                    case SelectedLighting.EastWest:
                         btnSet30TEW.IsChecked = true;
                         break;
-                    case SelectedLighting.Diffused30TNS:
+                    case SelectedLighting.NorthSouth:
                         btnSet30TNS.IsChecked = true;
                         break;
-                    case SelectedLighting.DiffusedDomeOff:
+                    case SelectedLighting.TopSpecular:
                         btnSet90.IsChecked = true;
                         break;
                     case SelectedLighting.Dome:
@@ -1187,17 +1187,17 @@ namespace TruCheckUSB {
                 } else if (currentSystemSettings.printMil130Grade) {
 
                     switch (currentSystemSettings.lastMilSpec) {
-                        case MilStandardSpec.Mil130L: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130L Format Grade" : zendaNor.StringResources["lblMIL-130LDataFormatText"];
+                        case MilStandardSpec.MilSpecL: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130L Format Grade" : zendaNor.StringResources["lblMIL-130LDataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130L Acceptance Criteria" : zendaNor.StringResources["lblMIL-130LAcceptanceText"]; break;
-                        case MilStandardSpec.Mil130LC1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130L (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130LC1DataFormatText"];
+                        case MilStandardSpec.MilSpecLChange1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130L (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130LC1DataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130L (Change 1) Acceptance Criteria" : zendaNor.StringResources["lblMIL-130LC1AcceptanceText"]; break;
-                        case MilStandardSpec.Mil130M: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130M Format Grade" : zendaNor.StringResources["lblMIL-130MDataFormatText"];
+                        case MilStandardSpec.MilSpecM: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130M Format Grade" : zendaNor.StringResources["lblMIL-130MDataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130M Acceptance Criteria" : zendaNor.StringResources["lblMIL-130MAcceptanceText"]; break;
-                        case MilStandardSpec.Mil130MC1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130M (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130MC1DataFormatText"];
+                        case MilStandardSpec.MilSpecMChange1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130M (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130MC1DataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130M (Change 1) Acceptance Criteria" : zendaNor.StringResources["lblMIL-130MC1AcceptanceText"]; break;
-                        case MilStandardSpec.Mil130N: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130N Format Grade" : zendaNor.StringResources["lblMIL-130NDataFormatText"];
+                        case MilStandardSpec.MilSpecN: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130N Format Grade" : zendaNor.StringResources["lblMIL-130NDataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130N Acceptance Criteria" : zendaNor.StringResources["lblMIL-130NAcceptanceText"]; break;
-                        case MilStandardSpec.Mil130NC1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130N (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130NC1DataFormatText"];
+                        case MilStandardSpec.MilSpecNChange1: lblDataFormat.Content = zendaNor.StringResources == null ? "MIL-130N (Change 1) Format Grade" : zendaNor.StringResources["lblMIL-130NC1DataFormatText"];
                             lblAcceptance.Content = zendaNor.StringResources == null ? "MIL-130N (Change 1) Acceptance Criteria" : zendaNor.StringResources["lblMIL-130NC1AcceptanceText"]; break;
                     }
                     if (currentSystemSettings.enableMil130FormatCheck) {
@@ -1315,7 +1315,7 @@ namespace TruCheckUSB {
             xlsFileName = zendaNor.StringResources == null ? "No Job is open" : (string)zendaNor.StringResources["noJobOpen"];
             operatorNum = zendaNor.StringResources == null ? "No Operator is defined" : (string)zendaNor.StringResources["noOperatorDfined"];
             rollNum = zendaNor.StringResources == null ? "No Roll is defined" : (string)zendaNor.StringResources["noRollDefined"];
-            lastImage = ImageType.Actual;
+            lastImage = ImageType.Original;
 
             updateWorker = new BackgroundWorker { WorkerReportsProgress = false, WorkerSupportsCancellation = true };
             updateWorker.DoWork += updateWorker_DoWork;
@@ -1582,7 +1582,7 @@ namespace TruCheckUSB {
         }
 
         private void btnGoLive_Click(object sender, RoutedEventArgs e) {
-            lastImage = ImageType.Actual;
+            lastImage = ImageType.Original;
             ResetFields();
 
             if (!ApplicationInfo.DontInitPDF) {
@@ -1637,7 +1637,7 @@ namespace TruCheckUSB {
                     // setupSRPControl again on every scan and settings change.
                     if (setupSRPControl == true) {
                         setupSRPControl = false;
-                        ImageSource imageSource = ImageHelper.ConvertBitmapToBitmapSource(zendaNor.GetDiagnosticImage(ImageType.Actual, 0));
+                        ImageSource imageSource = ImageHelper.ConvertBitmapToBitmapSource(zendaNor.GetDiagnosticImage(ImageType.Original, 0));
                         zendaNor.SRPControl.SetupForArea(0, imageSource, new Int32Rect(), zendaNor.InMultiMode);
                     }
                 } else if (tabCtrlMain.SelectedItem == tabAdvancedDetail) {
@@ -2038,9 +2038,9 @@ namespace TruCheckUSB {
 
                 // decodedMode 1 is a 1D decode; any other value is treated as 2D.
                 if (decodedMode == 1) {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                 } else {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                 }
 
                 // The context is pushed to the control before the form is rebuilt, because
@@ -2203,7 +2203,7 @@ namespace TruCheckUSB {
                     if (menuItem4.IsChecked) { showGrid |= ScaledImage.ShowErrorGridFull; }
                     if (menuItem5.IsChecked) { showGrid |= ScaledImage.ShowErrorGridAssisted; }
 
-                    lastImage = ImageType.Actual;
+                    lastImage = ImageType.Original;
                     // A 2D decode turns the grid on and draws it; other decodes draw the image
                     // without a grid.
                     if (decodedMode == 2) {
@@ -2557,8 +2557,8 @@ namespace TruCheckUSB {
                     // The drop-down part of the 1D and 2D buttons opens Settings for that context
                     // while the mode is checked.
                     if (btn1D.IsChecked) {
-                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Normal1D) {
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context1D) {
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                         }
                         Settings_Click(null, null);
                     }
@@ -2568,8 +2568,8 @@ namespace TruCheckUSB {
                         btn2D.IsChecked = false;
                     }
                     if (btn2D.IsChecked) {
-                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Inspecting2D) {
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context2D) {
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                         }
                         Settings_Click(null, null);
                     }
@@ -2633,15 +2633,15 @@ namespace TruCheckUSB {
                     // checked; on the 2D button, 2D is.
                     zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
                     if (btn1D.IsChecked) {
-                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Normal1D) {
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
-                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Normal1D);
+                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context1D) {
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
+                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Context1D);
                             UpdateFormBasedOnSettings(true);
                         }
                     } else if (btn2D.IsChecked) {
-                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Inspecting2D) {
-                            currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
-                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                        if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context2D) {
+                            currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
+                            zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                             UpdateFormBasedOnSettings(true);
                         }
                     }
@@ -2658,17 +2658,17 @@ namespace TruCheckUSB {
                                 MessageBoxButton.OK, MessageBoxImage.Asterisk);
                     } else {
                         if (btn2D.IsChecked) {
-                            if (currentSystemSettings.activeContext != SystemSettings.ContextType.Inspecting2D) {
-                                currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
-                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                            if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context2D) {
+                                currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
+                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                                 UpdateFormBasedOnSettings(true);
                             } else if (currentSystemSettings.enableAvgAngles) {
-                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Inspecting2D);
+                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Context2D);
                             }
                         } else if (btn1D.IsChecked) {
-                            if (currentSystemSettings.activeContext != SystemSettings.ContextType.Normal1D) {
-                                currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
-                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Normal1D);
+                            if (currentSystemSettings.activeContext != SystemSettings.ContextType.Context1D) {
+                                currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
+                                zendaNor.SetSettingsContext(SystemSettings.ContextType.Context1D);
                                 UpdateFormBasedOnSettings(true);
                             }
                         }
@@ -2733,9 +2733,9 @@ namespace TruCheckUSB {
                 // With both boxes checked, the context follows the box just clicked: this handler
                 // picks Normal1D, while chkBox2D_Click picks Inspecting2D.
                 if ((chkBox2D.IsChecked == true) && (chkBox1D.IsChecked == false)) {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                 } else {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                 }
                 zendaNor.SetSettingsContext(currentSystemSettings.activeContext);
                 zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);
@@ -2760,9 +2760,9 @@ namespace TruCheckUSB {
                     chkBox1D.IsChecked = !chkBox2D.IsChecked;
                 }
                 if (chkBox2D.IsChecked == true) {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Inspecting2D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context2D;
                 } else {
-                    currentSystemSettings.activeContext = SystemSettings.ContextType.Normal1D;
+                    currentSystemSettings.activeContext = SystemSettings.ContextType.Context1D;
                 }
                 zendaNor.SetSettingsContext(currentSystemSettings.activeContext);
                 zendaNor.SetDecodeMode(btn1D.IsChecked, btn2D.IsChecked);

@@ -655,7 +655,7 @@ namespace TruCheckUSB
             // starting tab and is restored at the end.
             SystemSettings.ContextType oldContext = currentSystemSetup.activeContext;
 
-            if (oldContext == SystemSettings.ContextType.CONTEXT_TWO_D)
+            if (oldContext == SystemSettings.ContextType.Context2D)
                 tabControl.SelectedItem = twoDimTab;
             else
                 tabControl.SelectedItem = oneDimTab;
@@ -666,7 +666,7 @@ namespace TruCheckUSB
             // The 2D controls are filled while activeContext is CONTEXT_TWO_D, and the 1D controls
             // after the switch to CONTEXT_ONE_D further down. The same property names feed both
             // tabs, so a read moved across the switch picks up the other tab's value.
-            currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_TWO_D;
+            currentSystemSetup.activeContext = SystemSettings.ContextType.Context2D;
             dataMatrix.IsChecked = currentSystemSetup.verifyDmx;
             qr.IsChecked = currentSystemSetup.verifyQr;
             aztec.IsChecked = currentSystemSetup.verifyAztec;
@@ -964,42 +964,42 @@ namespace TruCheckUSB
             // settings.
             if (currentSystemSetup.printMil130Grade)
             {
-                if (currentSystemSetup.lastMilSpec == MilStandardSpec.MilStandardSpecNone)
-                    currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecN; // default to "N"...
+                if (currentSystemSetup.lastMilSpec == MilStandardSpec.None)
+                    currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecN; // default to "N"...
             }
 
             // L, L-ch 1 and M also clear dot peen, which those letters do not allow.
             switch (currentSystemSetup.lastMilSpec)
             {
-                case MilStandardSpec.MilStandardSpecL:
+                case MilStandardSpec.MilSpecL:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "L";
                     dotPeen.IsChecked = false;
                     break;
-                case MilStandardSpec.MilStandardSpecL_ch1:
+                case MilStandardSpec.MilSpecLChange1:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "L-ch 1";
                     dotPeen.IsChecked = false;
                     break;
-                case MilStandardSpec.MilStandardSpecM:
+                case MilStandardSpec.MilSpecM:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "M";
                     dotPeen.IsChecked = false;
                     break;
-                case MilStandardSpec.MilStandardSpecM_ch1:
+                case MilStandardSpec.MilSpecMChange1:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "M-ch 1";
                     break;
-                case MilStandardSpec.MilStandardSpecN:
+                case MilStandardSpec.MilSpecN:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "N";
                     break;
-                case MilStandardSpec.MilStandardSpecN_ch1:
+                case MilStandardSpec.MilSpecNChange1:
                     useMilStd.IsChecked = true;
                     mil130Std.IsChecked = true;
                     milLetter.Text = "N-ch 1";
@@ -1180,19 +1180,19 @@ namespace TruCheckUSB
 
             switch (currentSystemSetup.ImageRotation)
             {
-                case SystemSettings.ImageRotations.FLIP_X_ONLY:
+                case SystemSettings.ImageRotations.FlipX:
                     rbImgRotationNone.IsChecked = false;
                     rbImgRotationFlipX.IsChecked = true;
                     rbImgRotationFlipY.IsChecked = false;
                     rbImgRotationRotate.IsChecked = false;
                     break;
-                case SystemSettings.ImageRotations.FLIP_Y_ONLY:
+                case SystemSettings.ImageRotations.FlipY:
                     rbImgRotationNone.IsChecked = false;
                     rbImgRotationFlipX.IsChecked = false;
                     rbImgRotationFlipY.IsChecked = true;
                     rbImgRotationRotate.IsChecked = false;
                     break;
-                case SystemSettings.ImageRotations.ROTATE_90:
+                case SystemSettings.ImageRotations.FlipXY:
                     rbImgRotationNone.IsChecked = false;
                     rbImgRotationFlipX.IsChecked = false;
                     rbImgRotationFlipY.IsChecked = false;
@@ -1208,7 +1208,7 @@ namespace TruCheckUSB
 
             cbDisableFlippingForResults.IsChecked = currentSystemSetup.disableFlippingForResults;
 
-            currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_ONE_D;
+            currentSystemSetup.activeContext = SystemSettings.ContextType.Context1D;
             pdf.IsChecked = currentSystemSetup.verifyPdf;
             uPdf.IsChecked = currentSystemSetup.verifyUpdf;
             pharma.IsChecked = currentSystemSetup.verifyPharma;
@@ -1611,12 +1611,12 @@ namespace TruCheckUSB
 
             // Without the add-on, the tooltip keeps its XAML text and the PreviewMouseDown
             // handlers swallow the click.
-            if (ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.MaxicodeVerificationAddOn))
+            if (ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.MaxiCode))
             {
                 maxiToolTip.Content = (string)ApplicationInfo.TCControl.StringResources["enableMaxiCode"];
             }
 
-            if (ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.PostnetVerificationAddOn))
+            if (ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.PostNet))
             {
                 postNetToolTip.Content = (string)ApplicationInfo.TCControl.StringResources["enablePostNet"];
             }
@@ -1860,7 +1860,7 @@ namespace TruCheckUSB
                 // in both blocks, among them passGrade, uccMode, printImage, printCws, printBars,
                 // printSec, printTrad, checkHIBC and enableISO15434. Keep every write inside the
                 // block of its own context, and keep this switch above the first write.
-                currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_TWO_D;
+                currentSystemSetup.activeContext = SystemSettings.ContextType.Context2D;
                 currentSystemSetup.verifyQr = GetResult(qr.IsChecked);
                 currentSystemSetup.verifyDmx = GetResult(dataMatrix.IsChecked);
                 currentSystemSetup.verifyAztec = GetResult(aztec.IsChecked);
@@ -1908,52 +1908,52 @@ namespace TruCheckUSB
                 {
                     if (milLetter.Text == "L")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecL;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecL;
                         dotPeen.IsChecked = false;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso16022.IsChecked))
                             iso16022.IsChecked = true;
                     }
                     else if (milLetter.Text == "L-ch 1")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecL_ch1;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecLChange1;
                         dotPeen.IsChecked = false;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso15415.IsChecked))
                             iso15415.IsChecked = true;
                     }
                     else if (milLetter.Text == "M")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecM;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecM;
                         dotPeen.IsChecked = false;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso15415.IsChecked))
                             iso15415.IsChecked = true;
                     }
                     else if (milLetter.Text == "M-ch 1")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecM_ch1;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecMChange1;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso15415.IsChecked) && !GetResult(aimDpm.IsChecked))
                             iso15415.IsChecked = true;
                     }
                     else if (milLetter.Text == "N")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecN;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecN;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso15415.IsChecked) && !GetResult(aimDpm.IsChecked))
                             iso15415.IsChecked = true;
                     }
                     else if (milLetter.Text == "N-ch 1")
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecN_ch1;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilSpecNChange1;
                         if (!GetResult(as9132.IsChecked) && !GetResult(iso15415.IsChecked) && !GetResult(aimDpm.IsChecked))
                             iso15415.IsChecked = true;
                     }
                     else
                     {
-                        currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecNone;
+                        currentSystemSetup.lastMilSpec = MilStandardSpec.None;
                         currentSystemSetup.printMil130Grade = false;
                     }
                 }
                 else
                 {
-                    currentSystemSetup.lastMilSpec = MilStandardSpec.MilStandardSpecNone;
+                    currentSystemSetup.lastMilSpec = MilStandardSpec.None;
                     currentSystemSetup.printMil130Grade = false;
                 }
                 currentSystemSetup.checkHIBC = GetResult(hibc2D.IsChecked);
@@ -2164,19 +2164,19 @@ namespace TruCheckUSB
                 // If no rotation button is checked, the stored rotation is left unchanged.
                 if (GetResult(rbImgRotationNone.IsChecked))
                 {
-                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.ROTATE_NONE;
+                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.None;
                 }
                 else if (GetResult(rbImgRotationFlipX.IsChecked))
                 {
-                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.FLIP_X_ONLY;
+                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.FlipX;
                 }
                 else if (GetResult(rbImgRotationFlipY.IsChecked))
                 {
-                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.FLIP_Y_ONLY;
+                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.FlipY;
                 }
                 else if (GetResult(rbImgRotationRotate.IsChecked))
                 {
-                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.ROTATE_90;
+                    currentSystemSetup.ImageRotation = SystemSettings.ImageRotations.FlipXY;
                 }
 
                 currentSystemSetup.disableFlippingForResults = GetResult(cbDisableFlippingForResults.IsChecked);
@@ -2184,7 +2184,7 @@ namespace TruCheckUSB
 
             if (editSymbolOptions)
             {
-                currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_ONE_D;
+                currentSystemSetup.activeContext = SystemSettings.ContextType.Context1D;
                 currentSystemSetup.verifyPdf = GetResult(pdf.IsChecked);
                 currentSystemSetup.verifyUpdf = GetResult(uPdf.IsChecked);
                 currentSystemSetup.verifyPharma = GetResult(pharma.IsChecked);
@@ -2364,7 +2364,7 @@ namespace TruCheckUSB
 
                 if (cbLaserEmulationMode.SelectedIndex == 0)
                 {
-                    currentSystemSetup.LaserSimulation = SystemSettings.LaserSimulations.no_emulation;
+                    currentSystemSetup.LaserSimulation = SystemSettings.LaserSimulations.None;
                 }
                 else if (cbLaserEmulationMode.SelectedIndex == 1)
                 {
@@ -2503,7 +2503,7 @@ namespace TruCheckUSB
             {
                 if (tabControl.SelectedItem == twoDimTab)
                 {
-                    currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_TWO_D;
+                    currentSystemSetup.activeContext = SystemSettings.ContextType.Context2D;
                     if ((currentSystemSetup.printMil130Grade || GetResult(uidFormat.IsChecked)) && GetResult(use2DGs1.IsChecked))
                     {
                         MessageBox.Show("Please uncheck GS1 Data Format or\nuncheck MIL-130", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -2513,7 +2513,7 @@ namespace TruCheckUSB
                 }
                 else
                 {
-                    currentSystemSetup.activeContext = SystemSettings.ContextType.CONTEXT_ONE_D;
+                    currentSystemSetup.activeContext = SystemSettings.ContextType.Context1D;
                 }
             }
             DialogResult = true;
@@ -3472,7 +3472,7 @@ namespace TruCheckUSB
         /// </summary>
         private void maxicode_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (!ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.MaxicodeVerificationAddOn))
+            if (!ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.MaxiCode))
             {
                 ((ToolTip)maxicode.ToolTip).IsOpen = true;
                 e.Handled = true;
@@ -3489,7 +3489,7 @@ namespace TruCheckUSB
 
         private void postnet_PreviewMouseDown(object sender, MouseButtonEventArgs e)
         {
-            if (!ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.PostnetVerificationAddOn))
+            if (!ApplicationInfo.TCControl.IsFeatureEnabled(AddOnFeatures.PostNet))
             {
                 ((ToolTip)postnet.ToolTip).IsOpen = true;
                 e.Handled = true;

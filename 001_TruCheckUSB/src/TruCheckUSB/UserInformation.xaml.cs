@@ -49,7 +49,7 @@ namespace TruCheckUSB
                 // an unchecked box raises nothing, so the call below is still needed.
                 batchNumAutoChkBx.IsChecked = userInfo.BatchAutoCapture;
 
-                if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.InputBatchFields)
+                if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.UserEntry)
                 {
                     batchUsrEntryRb.IsChecked = true;
                     noBatchRb.IsChecked = false;
@@ -103,11 +103,11 @@ namespace TruCheckUSB
             userInfo.BatchAutoCapture = batchNumAutoChkBx.IsChecked.Value;
             // If no radio button is checked, SkipPage is stored.
             if (batchUsrEntryRb.IsChecked.Value)
-                userInfo.NoBatchSelection = UserInfo.NoBatchSelections.InputBatchFields;
+                userInfo.NoBatchSelection = UserInfo.NoBatchSelections.UserEntry;
             else if (noBatchRb.IsChecked.Value)
                 userInfo.NoBatchSelection = UserInfo.NoBatchSelections.UseNoBatch;
             else
-                userInfo.NoBatchSelection = UserInfo.NoBatchSelections.SkipPage;
+                userInfo.NoBatchSelection = UserInfo.NoBatchSelections.SkipBatch;
             this.Close();
         }
 

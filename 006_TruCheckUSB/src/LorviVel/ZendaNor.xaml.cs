@@ -122,7 +122,7 @@ namespace LorviVel
                             selectedCycleLights[0] = 1;
                             selectedCycleLights[1] = 1;
                             break;
-                        case SelectedLighting.Red:
+                        case SelectedLighting.RED:
                             selectedCycleLights[2] = 1;
                             selectedCycleLights[9] = 1;
                             break;
@@ -130,7 +130,7 @@ namespace LorviVel
                             selectedCycleLights[3] = 1;
                             selectedCycleLights[10] = 1;
                             break;
-                        case SelectedLighting.White:
+                        case SelectedLighting.WHITE:
                             selectedCycleLights[4] = 1;
                             selectedCycleLights[11] = 1;
                             break;

@@ -213,7 +213,7 @@ namespace TruCheckMultiControls
                 {
                     switch (rotation)
                     {
-                        case SystemSettings.ImageRotations.ROTATE_90:
+                        case SystemSettings.ImageRotations.FlipY:
                             {
                                 // Rotation mirrors the area inside the image, for example Y 10 and
                                 // Height 20 in an image 100 high gives top 70.
@@ -221,13 +221,13 @@ namespace TruCheckMultiControls
                                 left = sArea.X;
                                 break;
                             }
-                        case SystemSettings.ImageRotations.ROTATE_180:
+                        case SystemSettings.ImageRotations.FlipXY:
                             {
                                 top = imageHeight - (sArea.Y + sArea.Height);
                                 left = imageWidth - (sArea.X + sArea.Width);
                                 break;
                             }
-                        case SystemSettings.ImageRotations.ROTATE_270:
+                        case SystemSettings.ImageRotations.FlipX:
                             {
                                 top = sArea.Y;
                                 left = imageWidth - (sArea.X + sArea.Width);
@@ -286,19 +286,19 @@ namespace TruCheckMultiControls
             // Curved control does not latch.
             if (aspectRatio >= 1.75)
             {
-                areaSettings.activeContext = SystemSettings.ContextType.CONTEXT_1D;
+                areaSettings.activeContext = SystemSettings.ContextType.Context1D;
                 areaSettings.ladderOrientation = false;
                 areaSettings.currentMode = (short)SelectedAreaInfo.READER_MODE.SINGLE;
             }
             else if (aspectRatio <= 0.571)
             {
-                areaSettings.activeContext = SystemSettings.ContextType.CONTEXT_1D;
+                areaSettings.activeContext = SystemSettings.ContextType.Context1D;
                 areaSettings.ladderOrientation = true;
                 areaSettings.currentMode = (short)SelectedAreaInfo.READER_MODE.SINGLE;
             }
             else if (aspectRatio > 0.571 && aspectRatio < 1.75)
             {
-                areaSettings.activeContext = SystemSettings.ContextType.CONTEXT_2D;
+                areaSettings.activeContext = SystemSettings.ContextType.Context2D;
                 areaSettings.currentMode = (short)SelectedAreaInfo.READER_MODE.FIRST_READ_WINS;
             }
         }
@@ -364,7 +364,7 @@ namespace TruCheckMultiControls
                     }
                     else
                     {
-                        areaToSwitchID.SettingsContext = (settings.activeContext == SystemSettings.ContextType.CONTEXT_1D) ? "1D" : "2D";
+                        areaToSwitchID.SettingsContext = (settings.activeContext == SystemSettings.ContextType.Context1D) ? "1D" : "2D";
                     }
                 }
             }
@@ -405,7 +405,7 @@ namespace TruCheckMultiControls
                 }
                 else
                 {
-                    areaToAdd.SettingsContext = (settings.activeContext == SystemSettings.ContextType.CONTEXT_1D) ? "1D" : "2D";
+                    areaToAdd.SettingsContext = (settings.activeContext == SystemSettings.ContextType.Context1D) ? "1D" : "2D";
                 }
 
                 // finally add to list of used areas

@@ -88,7 +88,7 @@ namespace TruCheckUSB
             this.activeRemotePanel.LiveMode = true;
 
             // Reset the decode settings to avoid a validation error
-            if (this.systemSettings.activeContext == SystemSettings.ContextType.WETMedia)
+            if (this.systemSettings.activeContext == SystemSettings.ContextType.Context1D)
             {
                 // Context 1 is used for WET media and context 2 for everything else. The same
                 // numbers are used again when the saved flags are restored below.
@@ -309,7 +309,7 @@ namespace TruCheckUSB
             this.systemSettings.enableDotPeen = savedDotPeen;
             this.systemSettings.enableDpmGrade = savedDPMOptions;
 
-            if (this.systemSettings.activeContext == SystemSettings.ContextType.WETMedia)
+            if (this.systemSettings.activeContext == SystemSettings.ContextType.Context1D)
             {
                 tcObj.SetSettingDotPeen(savedDotPeen ? (sbyte)CheckFlags.On : (sbyte)CheckFlags.Off, 1);
                 tcObj.SetSettingNewGrade(savedDPMOptions ? (sbyte)CheckFlags.On : (sbyte)CheckFlags.Off, 1);

@@ -76,10 +76,10 @@ namespace TruCheckUSB
 				case ImageType.BW:
 					image = tcObj.GetBWImage();
 					break;
-				case ImageType.BLUR:
+				case ImageType.Blurred:
 					image = tcObj.GetBlurImage();
 					break;
-				case ImageType.SCAN:
+				case ImageType.Original:
 					image = tcObj.GetScanImage();
 					break;
 			}
@@ -113,7 +113,7 @@ namespace TruCheckUSB
 			savedEnlarge = enlarge;
 			Bitmap image;
 			// SCAN images always come from area -1; other types use the given area index.
-			if(type == ImageType.SCAN)
+			if(type == ImageType.Original)
 			{
 				image = tcObj.GetSymbolImage(type, -1);
 			}
@@ -150,8 +150,8 @@ namespace TruCheckUSB
 					// smoothing mode.
 					switch(type)
 					{
-						case ImageType.SCAN:
-						case ImageType.BLUR:
+						case ImageType.Original:
+						case ImageType.Blurred:
 							RenderOptions.SetBitmapScalingMode(truCheckCamera.CanvasControl, BitmapScalingMode.LowQuality);
 							break;
 						case ImageType.BW:

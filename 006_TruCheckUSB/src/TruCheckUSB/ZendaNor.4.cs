@@ -106,14 +106,14 @@ namespace TruCheckUSB
                 else
                 {
                     
-                    if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.AutoNoBatch)
+                    if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.UseNoBatch)
                     {
                         userInfo.BatchNumber = "NO_BATCH";
                         oRNode.field = "BatchNumber";
                         oRNode.newData = userInfo.BatchNumber;
                         overrideReportNode.Add(oRNode);
                     }
-                    else if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.PromptUser)
+                    else if (userInfo.NoBatchSelection == UserInfo.NoBatchSelections.UserEntry)
                     {
                         // ShowDialog blocks until the prompt closes, and the report then records
                         // whatever userInfo.BatchNumber holds at that point.

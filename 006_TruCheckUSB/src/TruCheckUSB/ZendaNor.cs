@@ -411,7 +411,7 @@ namespace TruCheckUSB
                   #endregion
 
                   #region Pass Results To UI
-                  if (systemSettings.activeContext == SystemSettings.ContextType.AutomotiveContext)
+                  if (systemSettings.activeContext == SystemSettings.ContextType.Context1D)
                     successDecodedMode = 1;
                   else
                     successDecodedMode = 2;
@@ -610,14 +610,14 @@ namespace TruCheckUSB
                         if (i == 1)
                             cycleLight = SelectedLighting.DPM;
                         else if (i == 18)
-                            cycleLight = SelectedLighting.SPECULAR_GRADE;
+                            cycleLight = SelectedLighting.TopSpecular;
                         else
                             cycleLight = (SelectedLighting)(i - 8);
                     }
                     else if (i > 1 && i < 9)
                         cycleLight = (SelectedLighting)(i - 1);
                     else if (i == 17)
-                        cycleLight = SelectedLighting.SPECULAR_GRADE;
+                        cycleLight = SelectedLighting.TopSpecular;
                     else
                         cycleLight = (SelectedLighting)(i);
                     SetLighting(cycleLight);
@@ -630,7 +630,7 @@ namespace TruCheckUSB
                     {
                         if (tcObj.Decoded1D() == 1)
                         {
-                            systemSettings.activeContext = SystemSettings.ContextType.AutomotiveContext;
+                            systemSettings.activeContext = SystemSettings.ContextType.Context1D;
                             break;
                         }
                     }
@@ -661,7 +661,7 @@ namespace TruCheckUSB
             CreateReportHTML("HTMLreport.html");
             #endregion
             #region Results To UI
-            if (systemSettings.activeContext == SystemSettings.ContextType.AutomotiveContext)
+            if (systemSettings.activeContext == SystemSettings.ContextType.Context1D)
                 successDecodedMode = 1;
             else
                 successDecodedMode = 2;

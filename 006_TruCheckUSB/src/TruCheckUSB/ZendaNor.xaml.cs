@@ -209,15 +209,15 @@ namespace TruCheckUSB
 
                 switch (systemSettings.ImageRotation)
                 {
-                    case SystemSettings.ImageRotations.HORIZONTAL: //Flip Horizontal
+                    case SystemSettings.ImageRotations.FlipX: //Flip Horizontal
                         // Every layout change goes through the Dispatcher, so this setter can be
                         // called from a non-UI thread.
                         Dispatcher.Invoke(new Action(() => LayoutTransform = new ScaleTransform(-1, 1)));
                         break;
-                    case SystemSettings.ImageRotations.VERTICAL: //Flip Vertical
+                    case SystemSettings.ImageRotations.FlipY: //Flip Vertical
                         Dispatcher.Invoke(new Action(() => LayoutTransform = new ScaleTransform(1, -1)));
                         break;
-                    case SystemSettings.ImageRotations.BOTH: //Flip Both
+                    case SystemSettings.ImageRotations.FlipXY: //Flip Both
                         Dispatcher.Invoke(new Action(() => LayoutTransform = new ScaleTransform(-1, -1)));
                         break;
                     default: // No transform

@@ -109,7 +109,7 @@ namespace TruCheckUSB
             if (tcObj.ReadSystemSettingsFromFile() != 0)
             {
                 tcObj.ReadCalibrationSettingsFromFile();
-                systemSettings.activeContext = SystemSettings.ContextType.verify1D2D;
+                systemSettings.activeContext = SystemSettings.ContextType.Context2D;
                 UpdateActiveContextFromCSS(systemSettings);
                 File.Delete("tccal.txt");
                 File.Delete("tcset.txt");
@@ -690,7 +690,7 @@ namespace TruCheckUSB
                     }
                     break;
 
-                case SelectedLighting.UV:
+                case SelectedLighting.ULTRAVIOLET:
                     if (systemSettings.enableDpmGrade)
                     {
                         rcalLight = SelectedCalibration.DpmMedUv;
@@ -734,7 +734,7 @@ namespace TruCheckUSB
                     }
                     break;
 
-                case SelectedLighting.White:
+                case SelectedLighting.WHITE:
                     if (systemSettings.enableDpmGrade)
                     {
                         rcalLight = SelectedCalibration.DpmMedWhite;
@@ -745,7 +745,7 @@ namespace TruCheckUSB
                     }
                     break;
 
-                case SelectedLighting.Red:
+                case SelectedLighting.RED:
                     if (systemSettings.enableDpmGrade)
                     {
                         rcalLight = SelectedCalibration.DpmMedRed;
@@ -778,7 +778,7 @@ namespace TruCheckUSB
                     }
                     break;
 
-                case SelectedLighting.Specular:
+                case SelectedLighting.TopSpecular:
                     tcObj.SetSettingSpecularMode(1);
 
                     // The LWMR3000 keeps its current exposure in specular mode.
@@ -890,7 +890,7 @@ namespace TruCheckUSB
             systemSettings.activeContext = context;
             // The 1D print-test context clears every 2D, DPM and AIM/AS option before the context
             // is applied.
-            if (systemSettings.activeContext == SystemSettings.ContextType.printTest1D)
+            if (systemSettings.activeContext == SystemSettings.ContextType.Context1D)
             {
                 systemSettings.verifyQr = systemSettings.verifyDmx = systemSettings.verifyAztec = systemSettings.verifyMaxi = false;
                 systemSettings.verifyPn = systemSettings.enableDpmGrade = systemSettings.enableMil130FormatCheck = systemSettings.printMil130Grade = false;
@@ -917,7 +917,7 @@ namespace TruCheckUSB
                 systemSettings.verifyMaxi = false;
             }
 
-            if (!activeRemotePanel.EnabledFeatures.Contains(AddOnFeatures.Postnet) && isAuthentic)
+            if (!activeRemotePanel.EnabledFeatures.Contains(AddOnFeatures.PostNet) && isAuthentic)
             {
                 systemSettings.verifyPn = false;
             }
