@@ -13,6 +13,17 @@ namespace TruCheckUSB
     public class SelectedAreaInfo
     {
         /// <summary>
+        /// How an area is read, as the values SystemSettings.currentMode holds: 1 the 1D context,
+        /// 2 the 2D context, 3 both (1D/2D).
+        /// </summary>
+        public enum READER_MODE : short
+        {
+            SINGLE = 1,
+            FIRST_READ_WINS = 2,
+            MULTIPLE = 3
+        }
+
+        /// <summary>
         /// Overlay shapes in the order they are drawn. Later elements paint over earlier ones.
         /// </summary>
         private List<GridBase> gridElements;
