@@ -10,7 +10,7 @@ using TruCheckUSB;
 
 namespace TruCheckCoreManaged
 {
-    public unsafe partial class TcCoreManaged
+    public unsafe partial class TcCoreManaged : IDisposable
     {
         const int ScanSlots = 128;
         const int SamplesPerScan = 11000;
@@ -66,9 +66,19 @@ namespace TruCheckCoreManaged
                 ((int*)scanLens)[i] = ((int*)scanTrims)[i] = 0;
         }
 
-        ~TcCoreManaged()
+        ~TcCoreManaged() { Free(); }
+
+        public void Dispose()
         {
+            Free();
+            GC.SuppressFinalize(this);
+        }
+
+        void Free()
+        {
+            if (scanMem == IntPtr.Zero || imageMem == IntPtr.Zero) return;
             Marshal.FreeHGlobal(imageMem);
+            imageMem = IntPtr.Zero;
             Marshal.FreeHGlobal(rowPtrs);
             Marshal.FreeHGlobal(scanMem);
             Marshal.FreeHGlobal(scanPtrs);
