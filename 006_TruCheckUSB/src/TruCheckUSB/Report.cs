@@ -17,8 +17,9 @@ namespace TruCheckUSB
     ///   &lt;ReportHeader&gt;  element per header line (SerialNumber, SoftwareVersion, ...), and
     ///     &lt;UserInfo&gt; UserName, CompanyName, LogoImageURL, BatchNumber, JobNumber, ProductName
     ///   &lt;SymbolData symbolID="0"&gt;  one per verified area, numbered from 0
-    ///     Symbology, DecodedData, IsoGrade, AS9132Grade, Iso16022Grade, ParsingGrade,
-    ///     AcceptanceCriteria, OverallGrade, ApplicationStandard, StabilityResult
+    ///     Symbology, DecodedData, Rows, Columns, ISO15415Grade (the overall grade), ISO16022Grade,
+    ///     AS9132Grade, Mil130FormatGrade (data format), Mil130QualityGrade (acceptance),
+    ///     StabilityResult
     ///     &lt;ReportSection sectionID="2" sectionType="Quality" sectionTitle="..."&gt;
     ///       &lt;Heading&gt;text&lt;/Heading&gt; and &lt;Row&gt;&lt;Cell grade="A"&gt;text&lt;/Cell&gt;...&lt;/Row&gt;
     ///     &lt;ReportSection sectionID="23" sectionType="Image" sectionTitle="..."&gt;
@@ -155,13 +156,13 @@ namespace TruCheckUSB
 
         public string Main_Symbology() { return Value(currentSymbol, "Symbology"); }
         public string Main_DecodedData() { return Value(currentSymbol, "DecodedData"); }
-        public string Main_IsoGrade() { return Value(currentSymbol, "IsoGrade"); }
+        public string Main_IsoGrade() { return Value(currentSymbol, "ISO15415Grade"); }
         public string Main_AS9132Grade() { return Value(currentSymbol, "AS9132Grade"); }
-        public string Main_Iso16022Grade() { return Value(currentSymbol, "Iso16022Grade"); }
-        public string Main_ParsingGrade() { return Value(currentSymbol, "ParsingGrade"); }
-        public string Main_AcceptanceCriteria() { return Value(currentSymbol, "AcceptanceCriteria"); }
-        public string OverallGrade() { return Value(currentSymbol, "OverallGrade"); }
-        public string ApplicationStandard() { return Value(currentSymbol, "ApplicationStandard"); }
+        public string Main_Iso16022Grade() { return Value(currentSymbol, "ISO16022Grade"); }
+        public string Main_ParsingGrade() { return Value(currentSymbol, "Mil130FormatGrade"); }
+        public string Main_AcceptanceCriteria() { return Value(currentSymbol, "Mil130QualityGrade"); }
+        public string OverallGrade() { return Value(currentSymbol, "ISO15415Grade"); }
+        public string ApplicationStandard() { return Value(currentSymbol, "Mil130QualityGrade"); }
 
         /// <summary>
         /// The stability check of the current settings: off (0) gives "", warn (1) turns a FAIL
@@ -316,8 +317,8 @@ namespace TruCheckUSB
                 pdf.Row(new string[] { "Symbol", "Symbology", "Data", "Overall Grade", "Application Standard" }, null, true);
                 foreach (XmlNode symbol in reportXml.SelectNodes("/VerificationReport/SymbolData"))
                 {
-                    string grade = Value(symbol, "OverallGrade");
-                    pdf.Row(new string[] { (SymbolIndex(symbol) + 1).ToString(), Value(symbol, "Symbology"), Value(symbol, "DecodedData"), grade, Value(symbol, "ApplicationStandard") },
+                    string grade = Value(symbol, "ISO15415Grade");
+                    pdf.Row(new string[] { (SymbolIndex(symbol) + 1).ToString(), Value(symbol, "Symbology"), Value(symbol, "DecodedData"), grade, Value(symbol, "Mil130QualityGrade") },
                             new string[] { null, null, null, GradeLetter(grade), null }, false);
                 }
                 pdf.Save(pdfFileName);
@@ -330,7 +331,7 @@ namespace TruCheckUSB
 
         #region Helpers
 
-        private static readonly string[] summaryFields = { "Symbology", "DecodedData", "IsoGrade", "AS9132Grade", "Iso16022Grade", "ParsingGrade", "AcceptanceCriteria", "OverallGrade", "ApplicationStandard" };
+        private static readonly string[] summaryFields = { "Symbology", "DecodedData", "Rows", "Columns", "ISO15415Grade", "ISO16022Grade", "AS9132Grade", "Mil130FormatGrade", "Mil130QualityGrade" };
 
         private void ShowError(Exception exception)
         {
