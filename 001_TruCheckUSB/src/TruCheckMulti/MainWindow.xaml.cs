@@ -61,7 +61,7 @@ namespace TruCheckMulti
         internal System.Windows.Controls.TextBlock buttonText;
         internal TruCheckMultiControls.SelectionControl selectionControl;
         internal System.Windows.Controls.Label gridLabel;
-        internal Microsoft.Windows.Controls.DataGrid summaryDataGrid;
+        internal System.Windows.Controls.DataGrid summaryDataGrid;
         internal System.Windows.Controls.DataVisualization.Charting.Chart statChart;
         internal System.Windows.Controls.DataVisualization.Charting.ColumnSeries statBar;
         internal System.Windows.Controls.TabItem TabItem_2;
@@ -527,7 +527,7 @@ namespace TruCheckMulti
 
         }
         #region Event Handlers ***************************************************************
-        private void summaryDataGrid_LoadingRow(object sender, Microsoft.Windows.Controls.DataGridRowEventArgs e)
+        private void summaryDataGrid_LoadingRow(object sender, System.Windows.Controls.DataGridRowEventArgs e)
         {
             SummaryReport item = (SummaryReport)e.Row.DataContext;
 
@@ -1261,7 +1261,7 @@ namespace TruCheckMulti
             // assignment of zendaNor.
             this.selectionControl.StringResources = this.zendaNor.StringResources;
             this.summaryDataGrid.MouseUp += new System.Windows.Input.MouseButtonEventHandler(this.summaryDataGrid_MouseUp);
-            this.summaryDataGrid.LoadingRow += new EventHandler<Microsoft.Windows.Controls.DataGridRowEventArgs>(summaryDataGrid_LoadingRow);
+            this.summaryDataGrid.LoadingRow += new EventHandler<System.Windows.Controls.DataGridRowEventArgs>(summaryDataGrid_LoadingRow);
             this.summaryDataGrid.MouseDoubleClick += new System.Windows.Input.MouseButtonEventHandler(this.summaryDataGrid_MouseDoubleClick);
 
 
@@ -1800,7 +1800,7 @@ namespace TruCheckMulti
                     this.gridLabel = ((System.Windows.Controls.Label)(target));
                     return;
                 case 33:
-                    this.summaryDataGrid = ((Microsoft.Windows.Controls.DataGrid)(target));
+                    this.summaryDataGrid = ((System.Windows.Controls.DataGrid)(target));
                     return;
                 case 34:
                     this.statChart = ((System.Windows.Controls.DataVisualization.Charting.Chart)(target));
