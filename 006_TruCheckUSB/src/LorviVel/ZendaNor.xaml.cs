@@ -8,13 +8,12 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Xml;
 using System.Diagnostics;
-using FenreLioCoreManaged;
-using FenreLioRemote;
+using TruCheckCoreManaged;
+using TruCheckUSB.TruCheckRemote;
 using System.Drawing;
 using System.Drawing.Imaging;
-using RawPrinterHelper;
 
-namespace LorviVel
+namespace TruCheckUSB
 {
     /// <summary>
     /// Interaction logic for ZendaNor.xaml
@@ -23,39 +22,39 @@ namespace LorviVel
     {
         private void ClearCameraCanvas()
         {
-            fenreLioCamera.ClearCanvas();
+            truCheckCamera.ClearCanvas();
         }
 
         private void ChangeScanMode(string nextScanMode)
         {
             // The text is stored before the handler runs, so the handler sees the new mode.
             currentButtonText = nextScanMode;
-            if (aq != null)
-                aq(this, nextScanMode);
+            if (OnScanModeChange != null)
+                OnScanModeChange(this, nextScanMode);
         }
 
         private void ShowMessageBox(string text, string caption, MessageBoxButton buttons, MessageBoxImage icon)
         {
-            if (an != null)
-                an(text, caption, buttons, icon);
+            if (OnComponentMessage != null)
+                OnComponentMessage(text, caption, buttons, icon);
         }
 
         public void SwitchToSRPTab()
         {
-            if (au != null)
-                au();
+            if (SwitchToSRPTabEvent != null)
+                SwitchToSRPTabEvent();
         }
 
         public void SwitchToAdvTab()
         {
-            if (av != null)
-                av();
+            if (SwitchToAdvTabEvent != null)
+                SwitchToAdvTabEvent();
         }
 
         public void SwitchToMainTab()
         {
-            if (aw != null)
-                aw();
+            if (SwitchToMainTabEvent != null)
+                SwitchToMainTabEvent();
         }
 
         private void ThreadScanCode()
@@ -86,10 +85,10 @@ namespace LorviVel
                     // begin scan
                     if (systemSettings.scanLength == 0 || systemSettings.scanCount == 1)
                     {
-                        fenreLioLaser.BeginScan(systemSettings.scanCount);
+                        truCheckLaser.BeginScan(systemSettings.scanCount);
                     }
                     else
-                        fenreLioLaser.BeginScan();
+                        truCheckLaser.BeginScan();
 
                     // wait to be notified the scan completed
                     dataAcquireCompletedEvent.WaitOne();
@@ -197,8 +196,8 @@ namespace LorviVel
                 else
                 {
                     //need to put AreaLeft and AreaWidth back to normal
-                    SRPControl.AreaLeft = fenreLioCamera.BarLeft;
-                    SRPControl.AreaWidth = fenreLioCamera.BarRight - fenreLioCamera.BarLeft;
+                    SRPControl.AreaLeft = truCheckCamera.BarLeft;
+                    SRPControl.AreaWidth = truCheckCamera.BarRight - truCheckCamera.BarLeft;
 
                     codeScale = 1;
                     tcObj.SetLinearScanLineSlope(0);
@@ -211,10 +210,10 @@ namespace LorviVel
                     verificationDateTime = currentScanDate.ToString(@"yy-MM-dd HH_mm_ss", DateTimeFormatInfo.InvariantInfo);
 
                     int symbolTop, symbolLeft, symbolRight, symbolBottom;
-                    symbolTop = fenreLioCamera.CodeTop;
-                    symbolLeft = fenreLioCamera.CodeLeft;
-                    symbolRight = fenreLioCamera.CodeRight;
-                    symbolBottom = fenreLioCamera.CodeBottom;
+                    symbolTop = truCheckCamera.CodeTop;
+                    symbolLeft = truCheckCamera.CodeLeft;
+                    symbolRight = truCheckCamera.CodeRight;
+                    symbolBottom = truCheckCamera.CodeBottom;
                     tcObj.SetSerialNumber(activeRemotePanel.RemoteConfig.Serial);
                     tcObj.SetSoftwareVersion("3.03.74");
                     tcObj.SetUserInfo(userInfo.UserName, userInfo.CompanyName, userInfo.LogoImageURL, userInfo.BatchNumber, userInfo.JobNumber, userInfo.ProductName);
@@ -324,14 +323,14 @@ namespace LorviVel
 
                     // The UI switches to the report tab only when the report is ready and a
                     // handler is attached.
-                    if (ReportReady() && ao != null)
+                    if (ReportReady() && PdfRendered != null)
                     {
                         Trace.IndentLevel = 3;
                         Trace.WriteLine("Report generation complete. signaling UI.  (" + DateTime.Now.ToString("ddd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) + ")");
                         Trace.Flush();
 
                         // signal the tab control to switch to the report tab when done
-                        ao();
+                        PdfRendered();
                     }
 
                     Trace.IndentLevel = 2;
@@ -403,12 +402,12 @@ namespace LorviVel
             }
             finally
             {
-                // The working directory is restored and the completion handler ar is signalled on
+                // The working directory is restored and the completion handler VerificationCompleted is signalled on
                 // every exit path.
                 RestoreWorkingDirectory();
                 Monitor.Exit(threadSyncVariable);
-                if (ar != null)
-                    ar();
+                if (VerificationCompleted != null)
+                    VerificationCompleted();
             }
             Trace.IndentLevel = 1;
             Trace.WriteLine("Done ver (" + DateTime.Now.ToString("ddd HH:mm:ss", DateTimeFormatInfo.InvariantInfo) + ")");

@@ -2977,12 +2977,12 @@ namespace TruCheckUSB
         #endregion
         private void usbIO_TriggerEvent(object sender, EventArgs e)
         {
-            OnStartButton(this, StartButtonEvent.TriggerPressed);
+            OnStartButton(this, StartButtonEvent.Trigger);
         }
 
         private void usbIO_DeviceEvent(DeviceMessage m)
         {
-            if (m == DeviceMessage.DeviceDisconnected)
+            if (m == DeviceMessage.Removed)
             {
                 this.noHardware = true;
                 this.usbCamera.SetNoHardware();

@@ -743,8 +743,8 @@ namespace TruCheckUSB
             }
             // Listeners are notified with both valid and invalid results, after decodeResults has
             // been fully filled.
-            if (al != null)
-                al.Invoke(this, decodeResults, mode, decodedMode);
+            if (ScanResults != null)
+                ScanResults.Invoke(this, decodeResults, mode, decodedMode);
         }
         /// <summary>
         /// The image is inserted at index 0 so it renders beneath any overlays already on the grid

@@ -2007,11 +2007,11 @@ namespace TruCheckUSB
                         OnInternalDeviceAction(ActionType.EnableAll);
                         this.StandBy = false;
 
-                        OnStartButton(this, StartButtonEvent.DualWandActivated);
+                        OnStartButton(this, StartButtonEvent.InternalRemoteSwitch);
                     }
                     else
                     {
-                        OnStartButton(this, StartButtonEvent.SingleButtonPress);
+                        OnStartButton(this, StartButtonEvent.Trigger);
                     }
                 }
             }
@@ -2023,7 +2023,7 @@ namespace TruCheckUSB
 
         private void TruRemoteControl_PlugNPlayEvent(Object device, DeviceMessage eventType)
         {
-            if (eventType == DeviceMessage.DeviceArrival)
+            if (eventType == DeviceMessage.Attached)
             {
                 this.isUnitConnected = false;
                 OnDeviceChanged(eventType);

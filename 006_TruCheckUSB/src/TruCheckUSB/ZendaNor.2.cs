@@ -20,7 +20,6 @@ using System.Windows.Media;
 using System.Windows.Resources;
 using System.Xml.Serialization;
 using TruCheckCoreManaged;
-using TruCheckDataTypes;
 using PdfSharp.Pdf;
 using System.Xml.Schema;
 using Color = System.Drawing.Color;
@@ -468,7 +467,7 @@ namespace TruCheckUSB
             this.activeRemotePanel.IsEnabled = true;
             this.activeRemotePanel.Visibility = Visibility.Visible;
 
-            if (activeRemotePanel.TypeOfRemote == TruCheckRemote.RemoteType.LaserRemote)
+            if (activeRemotePanel.TypeOfRemote == TruCheckRemote.RemoteType.Laser)
             {
                 isLaserActive = true;
 
@@ -580,9 +579,9 @@ namespace TruCheckUSB
             tcObj.SetNativeParamsWrap(settingsFilename, null);
             Marshal.FreeHGlobal((IntPtr)settingsFilename);
 
-            if (ap != null) 
+            if (OnActiveRemoteChanged != null) 
             {
-                ap();
+                OnActiveRemoteChanged();
             }
         }
 

@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Media;
 using System.Xml;
 using TruCheckCoreManaged;
-using TruCheckDataTypes;
 using TruCheckUSB.TruCheckRemote;
 using Rectangle = System.Drawing.Rectangle;
 
@@ -732,12 +731,12 @@ namespace TruCheckUSB {
             }
             switch (aType)
             {
-                case ActionType.SAVECONFIG:
+                case ActionType.SaveConfig:
                     UpdateActiveContextFromCSS(this.systemSettings);
                     this.activeRemotePanel.SaveRemoteConfig();
                     break;
 
-                case ActionType.REVERTCONFIG:
+                case ActionType.LoadConfig:
                     LoadConfig();
                     break;
             }
@@ -754,7 +753,7 @@ namespace TruCheckUSB {
                     // A laser remote cannot become active while multi mode is on. Pressing another
                     // remote's button selects that remote. Only a button-down on the active remote
                     // starts the action.
-                    if (((source)as RemotePanel).TypeOfRemote == TruCheckUSB.TruCheckRemote.RemoteType.LASER && inMultiMode)
+                    if (((source)as RemotePanel).TypeOfRemote == TruCheckUSB.TruCheckRemote.RemoteType.Laser && inMultiMode)
                     {
                         if (StringResources == null)
                         {
@@ -770,11 +769,11 @@ namespace TruCheckUSB {
                     {
                         SetActiveRemotePanel(((source)as RemotePanel));
                     }
-                    else if (sEvent == StartButtonEvent.DOWN)
+                    else if (sEvent == StartButtonEvent.Trigger)
                     {
-                        if (am != null)
+                        if (TriggerEvent != null)
                         {
-                            am(this, null);
+                            TriggerEvent(this, null);
                         }
                     }
                 }

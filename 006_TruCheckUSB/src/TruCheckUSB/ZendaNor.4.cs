@@ -1,5 +1,4 @@
 using System;
-using TruCheckDataTypes;
 
 using TruCheckCoreManaged;
 
@@ -15,9 +14,8 @@ using System.Windows.Threading;
 using System.DirectoryServices.AccountManagement;
 
 using System.Drawing.Printing;
-using TruCheckRemote;
+using TruCheckUSB.TruCheckRemote;
 
-using RawPrinterHelper;
 
 
 namespace TruCheckUSB
@@ -26,15 +24,6 @@ namespace TruCheckUSB
     {
 
         private static readonly object threadSyncVariable = new object();
-
-        public enum FlipState {
-            StartedToFlip,
-            Flipping,
-            Flipped,
-            StartedToUnflip,
-            Unflipping,
-            Unflipped,
-        }
 
         private struct OverrideReportNode
         {

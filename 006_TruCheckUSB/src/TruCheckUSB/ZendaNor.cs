@@ -315,8 +315,8 @@ namespace TruCheckUSB
         void tcObj_OnMultiVerifyProcessUpdate(int currentArea)
         {
             currentSymbolIndex = currentArea;
-            if (MultiAreaProgress != null)
-                MultiAreaProgress(currentArea,SelectedAreas.Length);
+            if (OnScanProcess != null)
+                OnScanProcess(currentArea,SelectedAreas.Length);
         }
         void ThreadMultiScanCode()
         {
@@ -417,8 +417,8 @@ namespace TruCheckUSB
                     successDecodedMode = 2;
                   SetupAndSendResultsToUI(systemSettings.currentMode, successDecodedMode);
                   ChangeScanMode(initialButtonText);
-                  if (ReportReady() && ReportReadyEventHandler != null)
-                    ReportReadyEventHandler();
+                  if (ReportReady() && PdfRendered != null)
+                    PdfRendered();
                   #endregion
 
                   #region Save Report
@@ -668,8 +668,8 @@ namespace TruCheckUSB
             SetupAndSendResultsToUI(systemSettings.currentMode, successDecodedMode);
             #endregion
             ChangeScanMode(initialButtonText);
-            if (ReportReady() && ReportReadyEventHandler != null)
-                ReportReadyEventHandler();
+            if (ReportReady() && PdfRendered != null)
+                PdfRendered();
             if (systemSettings.saveReport || systemSettings.pdfAppendMode)
             {
                 if (systemSettings.saveReport && systemSettings.reportPath.Equals("Not Set"))

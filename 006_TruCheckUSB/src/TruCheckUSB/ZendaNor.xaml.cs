@@ -16,7 +16,6 @@ using System.Windows.Media;
 using System.Xml;
 using PdfSharp.Pdf;
 using TruCheckCoreManaged;
-using TruCheckDataTypes;
 using TruCheckUSB.Properties;
 using System.Windows.Documents;
 using System.Windows.Threading;

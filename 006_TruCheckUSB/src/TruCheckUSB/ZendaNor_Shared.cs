@@ -9,13 +9,12 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Drawing;
 using System.Net.Sockets;
-using TruCheckDataTypes;
 using Forms = System.Windows.Forms; // close Forms as early as possible...
 using Forms2 = System.Windows.Forms; // close Forms as early as possible...
 using FileMode = System.IO.FileMode;
 using TruCheckCoreManaged;
 using FFTTools;
-using TruCheckRemote;
+using TruCheckUSB.TruCheckRemote;
 using System.Security;
 
 using System.Linq;
