@@ -196,8 +196,8 @@ namespace TruCheckUSB
                 else
                 {
                     //need to put AreaLeft and AreaWidth back to normal
-                    SRPControl.AreaLeft = truCheckCamera.BarLeft;
-                    SRPControl.AreaWidth = truCheckCamera.BarRight - truCheckCamera.BarLeft;
+                    SRPControl.AreaLeft = truCheckCamera.CodeLeft;
+                    SRPControl.AreaWidth = truCheckCamera.CodeRight - truCheckCamera.CodeLeft;
 
                     codeScale = 1;
                     tcObj.SetLinearScanLineSlope(0);
