@@ -1,4 +1,4 @@
 using System.Windows;
 
-// SplitButton's default style is in Themes/Generic.xaml of this assembly.
+// The default styles of SplitButton, CameraPanel and LaserPanel are in Themes/Generic.xaml of this assembly.
 [assembly: ThemeInfo(ResourceDictionaryLocation.None, ResourceDictionaryLocation.SourceAssembly)]
