@@ -366,6 +366,12 @@ namespace TruCheckUSB
             }
         }
 
+        // Print the strip label of every symbol (index -1); the single-symbol form TruCheck calls
+        public void PrintStripReport(bool showDialogToSelectPrinter)
+        {
+            PrintStripReport(showDialogToSelectPrinter, -1);
+        }
+
         //Print the strip label without pdf
         public void PrintStripReport(bool showDialogToSelectPrinter, int symbolIndex)
         {
