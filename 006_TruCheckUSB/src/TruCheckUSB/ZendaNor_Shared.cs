@@ -9,13 +9,12 @@ using System.Windows.Media.Animation;
 using System.Windows.Media.Imaging;
 using System.Drawing;
 using System.Net.Sockets;
-using TruCheckDataTypes;
 using Forms = System.Windows.Forms; // close Forms as early as possible...
 using Forms2 = System.Windows.Forms; // close Forms as early as possible...
 using FileMode = System.IO.FileMode;
 using TruCheckCoreManaged;
 using FFTTools;
-using TruCheckRemote;
+using TruCheckUSB.TruCheckRemote;
 using System.Security;
 
 using System.Linq;
@@ -365,6 +364,12 @@ namespace TruCheckUSB
                 Thread m_th_print = new System.Threading.Thread(ThreadPrintReport);
                 m_th_print.Start();
             }
+        }
+
+        // Print the strip label of every symbol (index -1); the single-symbol form TruCheck calls
+        public void PrintStripReport(bool showDialogToSelectPrinter)
+        {
+            PrintStripReport(showDialogToSelectPrinter, -1);
         }
 
         //Print the strip label without pdf
