@@ -5,7 +5,6 @@ using System;
 using System.Windows.Input;
 using System.Windows;
 using System.Windows.Controls;
-using ZendaNor.UserControls.Main;
 using System.Windows.Media;
 
 namespace TruCheckMulti
@@ -106,7 +105,7 @@ namespace TruCheckMulti
         {
             //Determine if the device had been pulled.
 
-            if (message == TruCheckUSB.TruCheckRemote.DeviceMessage.DeviceRemoved)
+            if (message == TruCheckUSB.TruCheckRemote.DeviceMessage.Removed)
             {
                 System.Windows.MessageBox.Show(this, "The unit was disconnected. The application will exit.\n", "Hardware Error", System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Asterisk, System.Windows.MessageBoxResult.OK);
 

@@ -185,14 +185,14 @@ namespace TruCheckMulti {
 
         private bool IsLaserActive()
         {
-            return zendaNor.ActiveRemoteType == TruCheckRemote.RemoteType.LaserModule1500;
+            return zendaNor.ActiveRemoteType == TruCheckUSB.TruCheckRemote.RemoteType.Laser;
         }
 
         private void UpdateToolbarAndMenus()
         {
             // With a laser remote the DataMatrix context is forced, and the toolbar state is left
             // alone because ResetFields has already collapsed it.
-            if (zendaNor.ActiveRemoteType == TruCheckRemote.RemoteType.LaserModule1500)
+            if (zendaNor.ActiveRemoteType == TruCheckUSB.TruCheckRemote.RemoteType.Laser)
             {
                 settings.activeContext = SystemSettings.ContextType.Context2D;
             }

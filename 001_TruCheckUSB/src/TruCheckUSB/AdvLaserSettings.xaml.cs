@@ -5,6 +5,7 @@ using System.Windows.Input;
 using System.Windows.Forms;
 
 using TruCheckUSB.TruCheckRemote;
+using TruCheckUSBLaser = TruCheckUSB.TruCheckRemote.TruCheckUSBLaser;
 
 namespace TruCheckUSB
 {

@@ -2,7 +2,6 @@ using System;
 using System.Text;
 using System.Windows;
 using System.Windows.Input;
-using TruCheck.Images;
 using System.Windows.Threading;
 
 namespace TruCheckUSB

@@ -56,7 +56,7 @@ namespace TruCheckUSB
             this.dateLastCalibrated.Text = this.control.GetLastCalDate();
             this.reminderTime.Text = Convert.ToString(this.control.GetCalRemindDays());
 
-            if (this.control.ActiveRemoteType == TruCheckRemote.RemoteType.eTruCheckSensor)
+            if (this.control.ActiveRemoteType == TruCheckRemote.RemoteType.Laser)
             {
                 // Only the linear card can be used.
                 this.linearCard.IsChecked = true;
@@ -65,7 +65,7 @@ namespace TruCheckUSB
                 this.dataMatrixCard.Visibility = Visibility.Hidden;
                 this.laserNote.Visibility = Visibility.Visible;
             }
-            else if (this.control.ActiveRemoteType == TruCheckRemote.RemoteType.eWideAngle)
+            else if (this.control.ActiveRemoteType == TruCheckRemote.RemoteType.Q45WideAngleCamera)
             {
                 this.linearCardImage.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/WA.jpg"));
                 this.dataMatrixCardImage.Source = new BitmapImage(new Uri("pack://application:,,,/Resources/WADATA.jpg"));

@@ -73,10 +73,10 @@ namespace TruCheckUSB {
         }
 
         /// <summary>
-        /// TM_01 is the only remote treated as the laser; every other type takes the camera paths.
+        /// The laser is the only remote treated as the laser; every other type takes the camera paths.
         /// </summary>
         private bool IsLaserActive() {
-            return zendaNor.ActiveRemoteType == RemoteType.TM_01;
+            return zendaNor.ActiveRemoteType == RemoteType.Laser;
         }
 
         private void zendaNor_ZoomModeChanged(ZoomModes zMode) {
@@ -250,7 +250,7 @@ namespace TruCheckUSB {
             lightingMenuOption.Visibility = Visibility.Collapsed;
 
             // I don't like this, but this is how it's done to minimize changes to respect all laser remotes
-            if (zendaNor.ActiveRemoteType == RemoteType.TM_01) {
+            if (zendaNor.ActiveRemoteType == RemoteType.Laser) {
                 btnSet90.Visibility = Visibility.Collapsed;
                 btnSet45Q.Visibility = Visibility.Collapsed;
                 btnSet30Q.Visibility = Visibility.Collapsed;
@@ -1541,7 +1541,7 @@ namespace TruCheckUSB {
         /// </summary>
         protected void CreateAndShowStatusWindow(String message, Int32 stepSize, Int32 maximum) {
             this.Dispatcher.Invoke((Action)(() => {
-                frmStatus = new CloseWindow(message, CloseWindow.Operation.InProgress);
+                frmStatus = new CloseWindow(message, 0);
                 frmStatus.Owner = this;
                 frmStatus.StepSize = stepSize;
                 frmStatus.ProgressMaximum = maximum;
@@ -1569,7 +1569,7 @@ namespace TruCheckUSB {
         }
 
         private void zendaNor_DeviceChanged(DeviceMessage m) {
-            if (m == DeviceMessage.Unplug) {
+            if (m == DeviceMessage.Removed) {
                 MessageBox.Show("The unit was disconnected. The application will exit.\n",
                                 "Hardware Error",
                                 MessageBoxButton.OK,
@@ -2471,7 +2471,7 @@ namespace TruCheckUSB {
 
             // Multi mode is refused for the laser remote; the wording depends on whether a camera
             // is also attached.
-            if (zendaNor.ActiveRemoteType == RemoteType.TM_01)
+            if (zendaNor.ActiveRemoteType == RemoteType.Laser)
             {
                 if (zendaNor.IsCameraPresent) {
                     MessageBox.Show("Multi Mode is not available on Laser remotes. To use multi mode, plese switch to a Camera Remote.", "Unable to switch modes", MessageBoxButton.OK, MessageBoxImage.Asterisk);

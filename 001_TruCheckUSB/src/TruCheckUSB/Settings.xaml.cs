@@ -10,7 +10,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Microsoft.Win32;
-using TruCheckDataTypes;
 using ComboBox = System.Windows.Controls.ComboBox;
 
 namespace TruCheckUSB
