@@ -19,6 +19,7 @@ using System.Windows;
 // to COM components.  If you need to access a type in this assembly from 
 // COM, set the ComVisible attribute to true on that type.
 [assembly: ComVisible(false)]
+[assembly: InternalsVisibleTo("Tests")]
 
 // This sets the default ordering of resource dictionaries:
 // In the local file, in the theme files, or in the generic/base file
