@@ -73,7 +73,7 @@ namespace TruCheckUSB {
         }
 
         /// <summary>
-        /// The laser is the only remote treated as the laser; every other type takes the camera paths.
+        /// Only the Laser remote type takes the laser paths; every other type takes the camera paths.
         /// </summary>
         private bool IsLaserActive() {
             return zendaNor.ActiveRemoteType == RemoteType.Laser;
