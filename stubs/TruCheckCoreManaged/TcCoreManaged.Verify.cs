@@ -57,6 +57,7 @@ namespace TruCheckCoreManaged
         {
             verifyDate = dt;
             results.Clear();
+            saveDebugInfo?.Invoke();   // the program saves its debug file here when asked to before a verify
             SymbolResult r = laserActive ? DecodeScans(settings, (int)scanCount) : CaptureAndDecode(settings, 0, top, bottom, left, right, mode);
             Keep(r);
             WriteReport();

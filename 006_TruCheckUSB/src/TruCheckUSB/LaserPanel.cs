@@ -1448,6 +1448,8 @@ namespace TruCheckUSB
                 File.Copy(workingDir + tmpNames[2], tmpNames[2], true);
             if (File.Exists(this.workingDir + tmpNames[3]))
                 File.Copy(workingDir + tmpNames[3], tmpNames[3], true);
+            if (File.Exists(this.workingDir + tmpNames[4]))
+                File.Copy(workingDir + tmpNames[4], tmpNames[4], true);
 
             WidFileInterop.SetWidFileVersion(files[0]);            
             WidFileInterop.AddFileToWid(true, files[1], tmpNames[0]);            
@@ -1480,6 +1482,8 @@ namespace TruCheckUSB
                 File.Delete(tmpNames[2]);
             if (File.Exists(tmpNames[3]))
                 File.Delete(tmpNames[3]);
+            if (File.Exists(tmpNames[4]))
+                File.Delete(tmpNames[4]);
             frmStatus.CloseDialog();
             frmStatus = null;
         }

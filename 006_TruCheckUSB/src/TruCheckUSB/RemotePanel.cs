@@ -358,7 +358,7 @@ namespace TruCheckUSB
 				try {
 					wdfFileReader = new System.IO.BinaryReader(usePackagedFile ? debugFile.Stream : wdfFileStm);
 					if (fileName.ToLower().Contains(".tcd")) {
-						if (typeOfRemote == TruCheckRemote.RemoteType.TRIUS) {
+						if (typeOfRemote == TruCheckRemote.RemoteType.Laser) {
 							result = true;
 							debugStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(fileName));
 						}
@@ -397,21 +397,21 @@ namespace TruCheckUSB
 							}
 							// for now, just load in the image
 							if (sTempFileName.Contains(".bmp")) {
-								if (typeOfRemote == TruCheckRemote.RemoteType.TRIUS) {
+								if (typeOfRemote == TruCheckRemote.RemoteType.Laser) {
 									break;
 								}
 								result = true;
 								debugStream = new System.IO.MemoryStream(FileData);
 							}
 							else if (sTempFileName.Contains(".wid")) {
-								if (typeOfRemote != TruCheckRemote.RemoteType.TRIUS) {
+								if (typeOfRemote != TruCheckRemote.RemoteType.Laser) {
 									break;
 								}
 								result = true;
 								debugStream = new System.IO.MemoryStream(FileData);
 							}		
 							else if (sTempFileName.Equals("tcset.txt") || sTempFileName.Equals("tccal.txt")
-									|| sTempFileName.Equals("usbset.dat") || sTempFileName.Equals("usbset_v2.dat")
+									|| sTempFileName.Equals("usbset.dat") || sTempFileName.Equals("usbsetv2.dat")
 									|| sTempFileName.Equals("usbcal.dat") || sTempFileName.Equals("usbdpmcal.txt")) {
                                 System.IO.File.WriteAllBytes((workingDir + sFileName), FileData);
 							}
@@ -488,7 +488,7 @@ namespace TruCheckUSB
 				try {
 					wdfFileReader = new System.IO.BinaryReader(usePackagedFile ? debugFile.Stream : wdfFileStm);
 					if (fileName.ToLower().Contains(".tcd")) {
-						if (typeOfRemote == TruCheckRemote.RemoteType.TRIUS) {
+						if (typeOfRemote == TruCheckRemote.RemoteType.Laser) {
 							result = true;
 							debugStream = new System.IO.MemoryStream(System.IO.File.ReadAllBytes(fileName));
 						}
@@ -525,14 +525,14 @@ namespace TruCheckUSB
 							}
 							// for now, just load in the image
 							if (sTempFileName.Contains(".bmp")) {
-								if (typeOfRemote == TruCheckRemote.RemoteType.TRIUS) {
+								if (typeOfRemote == TruCheckRemote.RemoteType.Laser) {
 									break;
 								}
 								result = true;
 								debugStream = new System.IO.MemoryStream(FileData);
 							}
 							else if (sTempFileName.Contains(".wid")) {
-								if (typeOfRemote != TruCheckRemote.RemoteType.TRIUS) {
+								if (typeOfRemote != TruCheckRemote.RemoteType.Laser) {
 									break;
 								}
 								result = false;
@@ -774,7 +774,7 @@ namespace TruCheckUSB
 			// use the custome binder
 			formatter.Binder = new CrossVersionDeserializationBinder();
 
-			if (typeOfRemote != TruCheckRemote.RemoteType.TRIUS) {
+			if (typeOfRemote != TruCheckRemote.RemoteType.Laser) {
 
 				if (System.IO.File.Exists(workingDir + "usbset.dat"))
 				{

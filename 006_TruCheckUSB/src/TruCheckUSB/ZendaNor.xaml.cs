@@ -854,11 +854,11 @@ namespace TruCheckUSB
             // The result has the form "legacy->current", showing the old and new settings file
             // names for the device serial.
             var settingsFname = activeRemotePanel.CreateLegacyFileNameFromSerial(activeRemotePanel.DeviceSerial);
+            if (settingsFname == null)
+                return "N/A";
             settingsFname = settingsFname + "->";
             settingsFname = settingsFname + activeRemotePanel.CreateFileNameFromSerial(activeRemotePanel.DeviceSerial);
 
-            if (settingsFname == null)
-                return "N/A";
             return settingsFname;
         }
         #endregion Extra Methods Region

@@ -216,7 +216,7 @@ namespace TruCheckUSB
                 {
                     // If the current panel can't read the file, the other panel type is tried
                     // once. The panel stays switched even if that attempt also fails.
-                    if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.LaserDpm)
+                    if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.Laser)
                     {
                         SetActiveRemotePanel(truCheckLaser);
                     }
@@ -241,7 +241,7 @@ namespace TruCheckUSB
                 if (validDataFound)
                 {
                     LoadConfig();
-                    if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.LaserDpm)
+                    if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.Laser)
                     {
                         this.scanImage = activeRemotePanel.ScanImage;
                         // The core is resized to the loaded image before any processing, so its
@@ -294,7 +294,7 @@ namespace TruCheckUSB
             Bitmap bitmapImage = null;
 
             // Laser DPM files have no image, so null is returned for them.
-            if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.LaserDpm)
+            if (activeRemotePanel.TypeOfRemote != TruCheckRemote.RemoteType.Laser)
             {
                 activeRemotePanel.LoadDebugFileImage(fileName, ref bitmapImage);
             }
@@ -598,7 +598,7 @@ namespace TruCheckUSB
         {
             // Laser DPM units have no selectable lighting, so neither the calibration nor
             // lastSelectedLights is touched.
-            if (activeRemotePanel.TypeOfRemote == TruCheckRemote.RemoteType.LaserDpm)
+            if (activeRemotePanel.TypeOfRemote == TruCheckRemote.RemoteType.Laser)
             {
                 return;
             }
