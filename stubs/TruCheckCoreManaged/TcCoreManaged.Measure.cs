@@ -10,7 +10,7 @@ namespace TruCheckCoreManaged
     public unsafe partial class TcCoreManaged
     {
         bool forwardFound, reverseFound;
-        int focusRow, focusCol, focusRefRow, focusRefCol;
+        int focusRow, focusCol;
 
         // Pixels of the camera rows as they are now (the program may have just captured into them).
         byte[] Live(Rectangle area)
@@ -120,7 +120,10 @@ namespace TruCheckCoreManaged
             return (float)(sum / ((r.Width - 1) * (r.Height - 1) * 2));
         }
 
-        /// <summary>Finds the focus laser spot (the centroid of the brightest pixels); true keeps it as the reference.</summary>
+        /// <summary>
+        /// Finds the focus laser spot (the centroid of the brightest pixels); true keeps it as the
+        /// reference, the pointer the focus check compares the spot with.
+        /// </summary>
         public void CheckFocusState(bool setReference)
         {
             byte[] p = Live(Rectangle.Empty);
@@ -131,7 +134,7 @@ namespace TruCheckCoreManaged
                 if (p[i] >= max - 8) { n++; sr += i / (int)cols; sc += i % (int)cols; }
             focusRow = n == 0 ? 0 : (int)(sr / n);
             focusCol = n == 0 ? 0 : (int)(sc / n);
-            if (setReference) { focusRefRow = focusRow; focusRefCol = focusCol; }
+            if (setReference && css != null) { css.pointerRow = focusRow; css.pointerCol = focusCol; }
         }
 
         public int GetFocusLaserRow() { return focusRow; }

@@ -59,6 +59,13 @@ namespace TruCheckCoreManaged
             results.Clear();
             SymbolResult r = laserActive ? DecodeScans(settings, (int)scanCount) : CaptureAndDecode(settings, 0, top, bottom, left, right, mode);
             Keep(r);
+            // The pixels/mil the program set before this scan (SetSetPixDimension) is taken on a
+            // symbol found; the flag tells the program to save it.
+            if (setPixDimension != 0 && r.Decoded)
+            {
+                systemPixDimmed = 1;
+                setPixDimension = 0;
+            }
             WriteReport();
         }
 
@@ -71,7 +78,7 @@ namespace TruCheckCoreManaged
             int width, int height, byte lights, short mode, sbyte useSimpleReport)
         {
             OnMultiVerifyProcessUpdate?.Invoke(areaIndex);
-            Keep(CaptureAndDecode(settings ?? area.Settings, areaIndex, top, bottom, left, right, mode));
+            Keep(CaptureAndDecode(settings ?? area.Settings, areaIndex, top, bottom, left, right, mode), areaIndex);
         }
 
         public void VerifyMultipleSymbols(SelectedAreaInfo[] areas, byte lights, DateTime dt, double shutter, short mode, sbyte useSimpleReport)
@@ -91,9 +98,11 @@ namespace TruCheckCoreManaged
             WriteReport();
         }
 
-        void Keep(SymbolResult r)
+        // One result per area: a later pass at an area already kept replaces it unless it decoded less.
+        void Keep(SymbolResult r, int area = -1)
         {
-            results.Add(r);
+            if (area < 0 || area >= results.Count) results.Add(r);
+            else if (r.Decoded || !results[area].Decoded) results[area] = r;
             if (r.Decoded || !overall.Decoded || results.Count == 1)
                 overall = results.FirstOrDefault(x => x.Decoded) ?? r;
         }
@@ -369,10 +378,12 @@ namespace TruCheckCoreManaged
             return (int)Math.Round(Distance(r.UL, r.UR) / r.Cols);
         }
 
-        public int GetTiltDegrees()
+        public int GetTiltDegrees() { return Tilt(overall); }
+
+        static int Tilt(SymbolResult r)
         {
-            if (!overall.Decoded) return 0;
-            return (int)Math.Round(Math.Atan2(overall.UR.Y - overall.UL.Y, overall.UR.X - overall.UL.X) * 180 / Math.PI);
+            if (!r.Decoded) return 0;
+            return (int)Math.Round(Math.Atan2(r.UR.Y - r.UL.Y, r.UR.X - r.UL.X) * 180 / Math.PI);
         }
 
         static double Distance(PointF a, PointF b) { return Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y)); }
@@ -423,8 +434,9 @@ namespace TruCheckCoreManaged
 
         public SRPAreaPropertiesManaged GetAreaProperties(int area)
         {
-            SymbolResult r = At(area);
-            if (!r.Decoded) return null;
+            // Every verified area has its properties (no scan profiles when nothing decoded).
+            if (area < 0 || area >= results.Count) return null;
+            SymbolResult r = results[area];
             return new SRPAreaPropertiesManaged
             {
                 left = r.Area.Left,

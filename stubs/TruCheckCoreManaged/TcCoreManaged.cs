@@ -196,10 +196,15 @@ namespace TruCheckCoreManaged
         public bool GetSettingSuppressFocusWarning() { return css != null && css.suppressFocusWarning; }
         public int GetStartDecodeAngle() { return css != null ? css.startAngle : 0; }
 
-        /// <summary>Takes the program's settings (and its own calibration values) over.</summary>
+        /// <summary>
+        /// Takes the program's settings (and its own calibration values) over. The engine works on
+        /// the settings object handed over, so what the program sets on it afterwards (a new
+        /// calibration date, laser offset and gain) is not put back to older values by
+        /// UpdateActiveContextFromCSS.
+        /// </summary>
         public void UpdateCSSFromActiveContext(SystemSettings settings, bool laserActive, sbyte useSimpleReport)
         {
-            css = Copy(settings);
+            css = settings;
             isLaser = laserActive;
             simpleReport = useSimpleReport;
             v0 = settings.v0; v1 = settings.v1;
@@ -216,7 +221,7 @@ namespace TruCheckCoreManaged
         /// <summary>Hands the settings back with what the engine measured (levels, calibration).</summary>
         public void UpdateActiveContextFromCSS(SystemSettings settings)
         {
-            if (css != null)
+            if (css != null && !ReferenceEquals(css, settings))
                 settings.CopyFrom(css);
             settings.v0 = v0; settings.v1 = v1;
             settings.whiteRef = whiteRef; settings.blackRef = blackRef;

@@ -648,6 +648,9 @@ namespace TruCheckUSB {
             string msgBoxText, caption;
             if (this.inCalibrateMode)
             {
+                // The levels the core measured are fetched first, so the check and the log below
+                // see them.
+                UpdateActiveContextFromCSS(this.systemSettings);
                 // check the validity of the v0 and v1 here
                 // to see if is in [0, 128) and [128, 255) respectively
                 // and for lasers check if ForwardScan and ReverseScan are found
@@ -660,7 +663,6 @@ namespace TruCheckUSB {
                 // The log is written even when calibration fails. Only a successful calibration
                 // saves the remote config.
                 UpdateCalibrationLog();
-                UpdateActiveContextFromCSS(this.systemSettings);
 
                 if (v0v1CorrectRanges && foundScans)
                 {

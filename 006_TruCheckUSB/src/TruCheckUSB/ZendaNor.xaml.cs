@@ -756,7 +756,8 @@ namespace TruCheckUSB
                 // The timer is stopped while the message box is open, so a tick cannot raise a
                 // second reminder on top of it.
                 calRemindTimer.Stop();
-                var lastCalDate = DateTime.Parse(systemSettings.lastCalDate);
+                // UpdateCalibrationLog writes the date in the invariant culture.
+                var lastCalDate = DateTime.Parse(systemSettings.lastCalDate, System.Globalization.DateTimeFormatInfo.InvariantInfo);
                 var days = DateTime.Now.Subtract(lastCalDate).Days;
                 // For example, with a last calibration 31 days ago and remindToCal set to 30, the
                 // reminder is shown; at 29 days it is not.
