@@ -931,12 +931,12 @@ namespace TruCheckMulti
                         if (isExcelOn == true)
                         {
                             // The name is read before closing because CallExcel(true) releases
-                            // pBook. The file then moves from Active to Archived Spreadsheets
-                            // under the data folder.
+                            // pBook. The file then moves from Active Spreadsheets under the data
+                            // folder to the archive folder the Spreadsheet Jobs dialog keeps.
                             string tempName = pBook.Name;
                             CallExcel(true);
                             string sourcePath = this.workingDir + "\\Active Spreadsheets";
-                            string archivedPath = this.workingDir + "\\Archived Spreadsheets";
+                            string archivedPath = TruCheckUSB.RegistryAccess.GetStringRegistryValue("ExcelArchiveFolder", this.workingDir + "\\Archived Spreadsheets");
                             bool exists = System.IO.Directory.Exists(archivedPath);
                             if (!exists)
                                 System.IO.Directory.CreateDirectory(archivedPath);

@@ -340,6 +340,8 @@ namespace TruCheckUSB
 			Microsoft.Win32.SystemEvents.SessionEnded += SessionEnded;
 			if (!dontRun)
 				ShowMainWindow(); 
+			else
+				Close();
 		} //Window_Loaded
 
 		private void Window_Closed(object sender, EventArgs e)

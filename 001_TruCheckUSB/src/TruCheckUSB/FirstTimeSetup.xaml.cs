@@ -8,8 +8,8 @@ namespace TruCheckUSB
     /// </summary>
     public partial class FirstTimeSetup : Window
     {
-        private bool uid;
-        private bool autoPrint;
+        internal bool uid;
+        internal bool autoPrint;
 
         public FirstTimeSetup()
         {
@@ -17,7 +17,8 @@ namespace TruCheckUSB
         }
 
         /// <summary>
-        /// The ref arguments are copied into fields. Later changes are made to these fields only.
+        /// The ref arguments are copied into fields. Later changes are made to these fields, which
+        /// the caller reads back after the dialog closes.
         /// </summary>
         public FirstTimeSetup(ref bool uid, ref bool autoPrint)
             :this()

@@ -536,10 +536,10 @@ namespace TruCheckUSB {
                     }
 
                     if (cyclecheck > 0) {
-                        // Maps the first selected slot to a SelectedLighting value. Slot 1 gives
-                        // 0, slots 17 and 18 give 9, slots below 9 drop by one (5 gives 4), and
-                        // the rest drop by eight (12 gives 4).
-                        if (typechk == 1) typechk = 0;
+                        // Maps the first selected slot to a SelectedLighting value. Slots 0 and 1
+                        // (45Q) give 0, slots 17 and 18 give 9, slots below 9 drop by one (5 gives
+                        // 4), and the rest drop by eight (12 gives 4).
+                        if (typechk <= 1) typechk = 0;
                         else if (typechk == 17 || typechk == 18) typechk = 9;
                         else if (typechk < 9) typechk--;
                         else typechk -= 8;
@@ -1423,6 +1423,7 @@ namespace TruCheckUSB {
             zendaNor.AddDeviceChangeEvent(zendaNor_DeviceChanged);
             zendaNor.AddZoomModeChangedEvent(zendaNor_ZoomModeChanged);
             currentSystemSettings = zendaNor.GetSystemSettings();
+            FirstTimeSetup();
             UpdateFormBasedOnSettings(true);
             if (!hardwarePresent) {
                 this.Title = "Ralmevio TruCheck (Demo Mode)";
@@ -1516,6 +1517,7 @@ namespace TruCheckUSB {
                 zendaNor.OnActiveRemoteChanged -= zendaNor_ActiveRemoteChanged;
                 zendaNor.VerificationCompleted -= zendaNor_VerificationCompleted;
                 zendaNor.SwitchToSRPTabEvent -= zendaNor_SwitchToSRPTabEvent;
+                zendaNor.SwitchToAdvTabEvent -= zendaNor_SwitchToAdvTabEvent;
                 zendaNor.SwitchToMainTabEvent -= zendaNor_SwitchToMainTabEvent;
                 zendaNor.RemoveDeviceChangeEvent(zendaNor_DeviceChanged);
                 zendaNor.RemoveZoomModeChangedEvent(zendaNor_ZoomModeChanged);
@@ -1711,10 +1713,11 @@ namespace TruCheckUSB {
                             string fileToDeleteName = pBook.Name;
                             CallExcel(true);
                             // The job workbook is moved from the Active Spreadsheets folder under
-                            // dataPath. File.Move throws if the archive already holds a file of
-                            // that name, and that message is shown.
+                            // dataPath to the archive folder the Spreadsheet Jobs dialog keeps
+                            // (ExcelArchiveFolder). File.Move throws if the archive already holds
+                            // a file of that name, and that message is shown.
                             var workingDirectory = dataPath + "\\Active Spreadsheets";
-                            var archiveDirectory = dataPath + "\\Archived Spreadsheets";
+                            var archiveDirectory = RegistryAccess.GetStringRegistryValue("ExcelArchiveFolder", dataPath + "\\Archived Spreadsheets");
                             var isArchived = Directory.Exists(archiveDirectory);
                             // The archive folder is created on first use.
                             if (!isArchived) { Directory.CreateDirectory(archiveDirectory); }
@@ -1975,10 +1978,12 @@ namespace TruCheckUSB {
             string detectstring = "Setup has detected that this is the first time you're running\nthe application please select ";
             detectstring += "application options. These\noptions can be changed later from the 'Settings' menu";
             MessageBox.Show(detectstring, "Setup");
-            Window firstTimesetup = new FirstTimeSetup(ref gs1, ref gdline);
+            FirstTimeSetup firstTimesetup = new FirstTimeSetup(ref gs1, ref gdline);
             firstTimesetup.Owner = this;
             firstTimesetup.Icon = this.Icon;
             firstTimesetup.ShowDialog();
+            gs1 = firstTimesetup.uid;
+            gdline = firstTimesetup.autoPrint;
             // The two presets differ only in AS9132 printing and in the MIL-130 format check and
             // grade, which the gs1 choice turns on.
             if (gs1) {

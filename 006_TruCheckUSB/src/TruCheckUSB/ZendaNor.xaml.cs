@@ -132,7 +132,8 @@ namespace TruCheckUSB
         [DllImport("gdi32.dll", EntryPoint = "DeleteObject")]
         private static extern bool DeleteObject(IntPtr hObject);
 
-        public bool FocusMode { get; set; }
+        // The Focus Mode menu item sets the flag that StartScan reads and sets.
+        public bool FocusMode { get => inFocusMode; set => inFocusMode = value; }
         public bool SaveDebugBeforeVerify { get; set; }
         public MessageBoxResult MessageBoxResult { get; set; }
         public SelectedAreaInfo[] SelectedAreas { get; set; }
