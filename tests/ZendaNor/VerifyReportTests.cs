@@ -14,13 +14,12 @@ namespace Tests.ZendaNor
         // Demo mode's verify as ThreadScanCode makes it: the core captures the panel's image through
         // the capture callback, verifies and writes report.xml in the working folder; the report
         // then gives the result tabs and the report files.
-        [Fact]
-        public unsafe void DemoVerifyFillsTheDataAndGeneralTabsAndTheHtmlReport()
+        private static unsafe void DemoVerify(string demoImage, SystemSettings settings, Action<TruCheckUSB.Report> check)
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             string restore = Directory.GetCurrentDirectory();
-            string demo = Path.Combine(Path.GetDirectoryName(typeof(VerifyReportTests).Assembly.Location), "../../../006_TruCheckUSB/src/Resources/demoQRImage.bmp");
+            string demo = Path.Combine(Path.GetDirectoryName(typeof(VerifyReportTests).Assembly.Location), "../../../006_TruCheckUSB/src/Resources", demoImage);
             using (Bitmap image = new Bitmap(demo))
             using (TcCoreManaged tcObj = new TcCoreManaged((uint)image.Height, (uint)image.Width))
             {
@@ -34,8 +33,6 @@ namespace Tests.ZendaNor
                     return 0;
                 };
                 tcObj.SetCaptureImage(capture);
-                SystemSettings settings = new SystemSettings();
-                settings.verifyQr = true;
                 tcObj.UpdateCSSFromActiveContext(settings, false, 0);
                 try
                 {
@@ -45,12 +42,7 @@ namespace Tests.ZendaNor
                     report.ProcessXML("report.xml", settings);
                     report.InitializeUIResults(0);
                     report.GenerateHTML("HTMLreport.html");
-
-                    string data = report.Main_DecodedData();
-                    Assert.Equal("QR CODE", report.Main_Symbology());
-                    Assert.Contains("<td>" + data + "</td>", report.DataDetails());
-                    Assert.Contains("<td>Rows</td><td>21</td>", report.GeneralCharacteristics());
-                    Assert.Contains(data, File.ReadAllText("HTMLreport.html"));
+                    check(report);
                 }
                 finally
                 {
@@ -58,6 +50,43 @@ namespace Tests.ZendaNor
                     Directory.Delete(dir, true);
                 }
             }
+        }
+
+        [Fact]
+        public void DemoVerifyFillsTheDataAndGeneralTabsAndTheHtmlReport()
+        {
+            SystemSettings settings = new SystemSettings();
+            settings.verifyQr = true;
+            DemoVerify("demoQRImage.bmp", settings, report =>
+            {
+                string data = report.Main_DecodedData();
+                Assert.Equal("QR CODE", report.Main_Symbology());
+                Assert.Contains("<td>" + data + "</td>", report.DataDetails());
+                Assert.Contains("<td>Rows</td><td>21</td>", report.GeneralCharacteristics());
+                Assert.Contains(data, File.ReadAllText("HTMLreport.html"));
+            });
+        }
+
+        // The GS1 demo (Data Matrix, GS1 mode): its data holds GS separators, which the HTML report
+        // must carry whole, and SerializeReport loads and saves the HTML as XML.
+        [Fact]
+        public void GS1DemoVerifyGivesAWholeHtmlReport()
+        {
+            SystemSettings settings = new SystemSettings();
+            settings.verifyDmx = true;
+            settings.uccMode = 1;
+            DemoVerify("demoGS1DMXImage.bmp", settings, report =>
+            {
+                Assert.Contains("\u001d10ABC123", report.Main_DecodedData());
+                System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+                doc.XmlResolver = null;
+                doc.Load("HTMLreport.html");
+                doc.Save("HTMLreport.html");
+                Assert.Equal(report.Main_DecodedData(), doc.SelectSingleNode("//tr[th='Decoded Data']/td").InnerText);
+                Assert.Equal("yes", doc.SelectSingleNode("//tr[td='GS1 data']/td[2]").InnerText);
+                Assert.Equal("ABC123", doc.SelectSingleNode("//tr[td='Batch']/td[2]").InnerText);
+                Assert.NotNull(doc.SelectSingleNode("//h3[.='General Characteristics']"));
+            });
         }
     }
 }

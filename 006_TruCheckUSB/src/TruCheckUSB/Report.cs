@@ -223,7 +223,9 @@ namespace TruCheckUSB
             {
                 string outDir = Path.GetDirectoryName(Path.GetFullPath(htmlFileName));
                 int imageCount = 0;
-                XmlWriterSettings ws = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true };
+                // Control characters in the data (the GS and RS separators of GS1 and UID data) are
+                // written as character references, as report.xml holds them.
+                XmlWriterSettings ws = new XmlWriterSettings { Indent = true, OmitXmlDeclaration = true, CheckCharacters = false };
                 using (XmlWriter html = XmlWriter.Create(htmlFileName, ws))
                 {
                     html.WriteStartElement("html");
