@@ -31,13 +31,14 @@ namespace TruCheckCoreManaged
             return h;
         }
 
-        // Otsu's threshold: the level that best separates dark from light.
+        // Otsu's threshold: the level that best separates dark from light (the middle of the
+        // levels that tie, so a two-level image splits halfway between its levels).
         static uint Threshold(uint[] h)
         {
             double total = 0, sum = 0;
             for (int i = 0; i < 256; i++) { total += h[i]; sum += i * (double)h[i]; }
             double sumB = 0, wB = 0, best = -1;
-            uint level = 128;
+            uint level = 128, last = 128;
             for (int t = 0; t < 256; t++)
             {
                 wB += h[t];
@@ -47,9 +48,10 @@ namespace TruCheckCoreManaged
                 sumB += t * (double)h[t];
                 double mB = sumB / wB, mF = (sum - sumB) / wF;
                 double between = wB * wF * (mB - mF) * (mB - mF);
-                if (between > best) { best = between; level = (uint)t; }
+                if (between > best) { best = between; level = last = (uint)t; }
+                else if (between == best) last = (uint)t;
             }
-            return level;
+            return (level + last) / 2;
         }
 
         static uint Mean(uint[] h, int from, int to)

@@ -15,8 +15,9 @@ namespace TruCheckCoreManaged
 {
     public unsafe partial class TcCoreManaged
     {
-        // Codes GetSymbolSymbology answers (0 is the QR outline the program draws).
-        const int SymQR = 0, SymDataMatrix = 1, SymAztec = 4, SymMaxiCode = 5, SymPdf417 = 6, SymLinear = 7;
+        // Codes GetSymbolSymbology answers, as the program draws them: 0 adds the QR outline, 4 is
+        // MaxiCode's staggered layout, the others a grid of rows and columns.
+        const int SymQR = 0, SymDataMatrix = 1, SymAztec = 3, SymMaxiCode = 4, SymPdf417 = 6, SymLinear = 7;
 
         class SymbolResult
         {
@@ -57,8 +58,10 @@ namespace TruCheckCoreManaged
         {
             verifyDate = dt;
             results.Clear();
-            saveDebugInfo?.Invoke();   // the program saves its debug file here when asked to before a verify
-            SymbolResult r = laserActive ? DecodeScans(settings, (int)scanCount) : CaptureAndDecode(settings, 0, top, bottom, left, right, mode);
+            // The program saves its debug file (when asked to before a verify) once the image used
+            // to decode is stored, or before the laser's scans are decoded.
+            if (laserActive) saveDebugInfo?.Invoke();
+            SymbolResult r = laserActive ? DecodeScans(settings, (int)scanCount) : CaptureAndDecode(settings, 0, top, bottom, left, right, mode, saveDebugInfo);
             Keep(r);
             // The pixels/mil the program set before this scan (SetSetPixDimension) is taken on a
             // symbol found; the flag tells the program to save it.
@@ -120,10 +123,11 @@ namespace TruCheckCoreManaged
             Marshal.Copy(imageMem, lastImage, 0, lastImage.Length);
         }
 
-        SymbolResult CaptureAndDecode(SystemSettings settings, int areaIndex, int top, int bottom, int left, int right, short mode)
+        SymbolResult CaptureAndDecode(SystemSettings settings, int areaIndex, int top, int bottom, int left, int right, short mode, FncSaveDebugInfoDelegate afterCapture = null)
         {
             abort = false;
             Capture();
+            afterCapture?.Invoke();
             OnMultiVerifyProcessUpdate?.Invoke(areaIndex);
             SymbolResult r = Decode(settings ?? css, Rectangle.FromLTRB(left, top, right, bottom), mode);
             DrawResult(r);

@@ -247,10 +247,11 @@ namespace TruCheckUSB
 
                     if (!isLaserActive)
                     {
-                        // Bit 0x04 of the ECC200 result triggers the raw diagnostic image.
+                        // Bit 0x04 of the ECC200 result triggers the raw diagnostic image, drawn on
+                        // the control's thread (it builds the camera panel's overlay).
                         if ((tcObj.ResultECC200() & 0x04) == 0x04)
                         {
-                            ShowDiagnosticImage(ImageType.Image20Raw, true, 1, -1);
+                            this.Dispatcher.Invoke(new Action(() => ShowDiagnosticImage(ImageType.Image20Raw, true, 1, -1)));
                         }
                     }
                     else
