@@ -844,6 +844,11 @@ namespace TruCheckMulti
 
         private void mnuItemOpenDebugFile_Click(object sender, RoutedEventArgs e)
         {
+            Microsoft.Win32.OpenFileDialog ofd = new Microsoft.Win32.OpenFileDialog();
+            ofd.Filter = "Ralmevio Debug File|*.wdf";
+            ofd.RestoreDirectory = true;
+            if (ofd.ShowDialog() == true)
+                this.zendaNor.LoadDebugFile(ofd.FileName, false);
         }
 
         private void mnuItemSaveNow_Click(object sender, RoutedEventArgs e)

@@ -2470,6 +2470,10 @@ namespace TruCheckUSB {
 
 
         private void openDebugFile_Click(object sender, RoutedEventArgs e) {
+            OpenFileDialog o = new OpenFileDialog { Filter = "Ralmevio Debug File|*.wdf", RestoreDirectory = true };
+            if (o.ShowDialog() == true) {
+                zendaNor.LoadDebugFile(o.FileName, false);
+            }
         }
 
         private void MenuItem_Click(object sender, RoutedEventArgs e) {
