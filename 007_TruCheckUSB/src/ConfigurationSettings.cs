@@ -326,11 +326,13 @@ namespace TruCheckUSB
         Msi_autoDetect = 0
     }
 
-    // Same values as UserSettings.GS1DataParsingMode (0 none, 2 always, 3 auto).
+    // Same values as UserSettings.GS1DataParsingMode (0 none, 2 always, 3 auto), and 4 the GS1
+    // format check the Settings window stores.
     internal enum UccMode
     {
         UCC_ECC200 = 0,
         UCC_DataMatrix = 2,
-        UCC_Autodetect = 3
+        UCC_Autodetect = 3,
+        UCC_FormatCheck = 4
     }
 }

@@ -208,7 +208,7 @@ namespace TruCheckUSB
             {
                 msiMode = (SByte)MSI_Mode.Msi_autoDetect;
             }
-            if (uccMode != (int)UccMode.UCC_Autodetect && uccMode != (int)UccMode.UCC_DataMatrix && uccMode != (int)UccMode.UCC_ECC200)
+            if (uccMode != (int)UccMode.UCC_Autodetect && uccMode != (int)UccMode.UCC_DataMatrix && uccMode != (int)UccMode.UCC_ECC200 && uccMode != (int)UccMode.UCC_FormatCheck)
             {
                 uccMode = (int)UccMode.UCC_Autodetect;
             }

@@ -85,6 +85,22 @@ namespace Tests.Settings
         }
 
         [Fact]
+        public void GS1FormatCheckIsKeptWhenSettingsAreReadBack()
+        {
+            var s = new SystemSettings();
+            s.activeContext = Ctx.Context1D;
+            s.uccMode = 4;
+            s.activeContext = Ctx.Context2D;
+            s.uccMode = 4;
+
+            var r = LoadLikeRemotePanel(Save(s));
+
+            Assert.Equal(4, r.uccMode);
+            r.activeContext = Ctx.Context1D;
+            Assert.Equal(4, r.uccMode);
+        }
+
+        [Fact]
         public void OldReleaseStreamIsReadAsOldSettingsAndCopied()
         {
             var old = (OldSystemSettings)Activator.CreateInstance(typeof(OldSystemSettings), true);
