@@ -197,7 +197,11 @@ namespace TruCheckMultiControls
             areaManager = restored;
             selected = null;
             foreach (SelectedArea area in areaManager.AreaList)
+            {
+                // The saved areas come back with no fill brushes: they get their group colours.
+                area.RestoreAreaColor();
                 ShowArea(area);
+            }
 
             // Saving put the current group ID back on top of the free IDs, so it comes off first.
             SetCurrentGroupID(areaManager.NextGroupID);
