@@ -2,14 +2,17 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Win32.SafeHandles;
 
 namespace CyUSB
 {
     /// <summary>
     /// The USB devices present: one laser remote (vendor 8142, product 3) for each entry of the
-    /// environment setting CYUSB_DEVICES, none when it is unset. Entries are file paths separated by
-    /// ';'; the file keeps that remote's memory (see Remote). Nothing is plugged in or out while the
-    /// program runs, so the attach and remove events never fire.
+    /// environment setting CYUSB_DEVICES, none when it is unset. Entries "file[,scene[,width]]" are
+    /// separated by ';'; the file keeps that remote's memory, the scene is what lies under its laser
+    /// (see Remote). Nothing is plugged in or out while the program runs, so the attach and remove
+    /// events never fire.
     /// </summary>
     public class USBDeviceList : IEnumerable
     {
@@ -17,9 +20,10 @@ namespace CyUSB
 
         public USBDeviceList(byte deviceMask)
         {
-            foreach (string path in (Environment.GetEnvironmentVariable("CYUSB_DEVICES") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string entry in (Environment.GetEnvironmentVariable("CYUSB_DEVICES") ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                devices.Add(new CyUSBDevice(new Remote(path.Trim())));
+                string[] f = entry.Split(',');
+                devices.Add(new CyUSBDevice(new Remote(f[0].Trim(), f.Length > 1 ? f[1].Trim() : null, f.Length > 2 ? int.Parse(f[2]) : 0)));
             }
         }
 
@@ -52,7 +56,7 @@ namespace CyUSB
             ProductID = 3;
             BulkOutEndPt = new CyBulkEndPoint(remote, false);
             BulkInEndPt = new CyBulkEndPoint(remote, true);
-            IsocInEndPt = new CyIsocEndPoint();
+            IsocInEndPt = remote.Stream;
         }
 
         public CyBulkEndPoint BulkInEndPt { get; private set; }
@@ -109,25 +113,82 @@ namespace CyUSB
     }
 
     /// <summary>
-    /// The scan sample stream. The remote has nothing under its laser here and sends no samples, so
-    /// queued transfers stay pending and never complete; Abort and Reset find nothing to cancel.
+    /// The scan sample stream. Transfers are queued with their packet info block (a status UInt16
+    /// and a length UInt32 in 8 bytes a packet) and their overlapped block, whose first 8 bytes hold
+    /// the handle of the event set when the transfer completes. The remote's samples fill the oldest
+    /// queued transfers; samples that find none queued are lost. Abort and Reset drop the queue.
     /// </summary>
     public class CyIsocEndPoint
     {
+        private readonly Queue<byte[][]> transfers = new Queue<byte[][]>();
+
         public int XferSize { get; set; }
 
         public int MaxPktSize { get { return 1024; } }
 
-        public bool BeginDataXfer(ref byte[] singleXfer, ref byte[] buffer, ref int len, ref byte[] ov) { return true; }
+        public bool BeginDataXfer(ref byte[] singleXfer, ref byte[] buffer, ref int len, ref byte[] ov)
+        {
+            Array.Clear(singleXfer, 0, singleXfer.Length);
+            Signal(ov, false);
+            lock (transfers)
+            {
+                transfers.Enqueue(new[] { singleXfer, buffer, ov });
+            }
+            return true;
+        }
 
         public bool FinishDataXfer(ref byte[] singleXfer, ref byte[] buffer, ref int len, ref byte[] ov, ref ISO_PKT_INFO[] pktInfos)
         {
             len = 0;
-            return false;
+            for (int p = 0; p < pktInfos.Length; p++)
+            {
+                pktInfos[p].Status = BitConverter.ToUInt16(singleXfer, 8 * p);
+                pktInfos[p].Length = BitConverter.ToUInt32(singleXfer, 8 * p + 4);
+                len += (int)pktInfos[p].Length;
+            }
+            return true;
         }
 
-        public bool Abort() { return true; }
+        public bool Abort() { return Reset(); }
 
-        public bool Reset() { return true; }
+        public bool Reset()
+        {
+            lock (transfers)
+            {
+                transfers.Clear();
+            }
+            return true;
+        }
+
+        /// <summary>Puts data into the oldest queued transfers, packet after packet, and completes them.</summary>
+        internal void Deliver(byte[] data)
+        {
+            lock (transfers)
+            {
+                for (int at = 0; at < data.Length && transfers.Count > 0; )
+                {
+                    byte[][] xfer = transfers.Dequeue();
+                    int n = Math.Min(xfer[1].Length, data.Length - at);
+                    Array.Copy(data, at, xfer[1], 0, n);
+                    for (int p = 0; 8 * p < xfer[0].Length; p++)
+                    {
+                        BitConverter.GetBytes((uint)Math.Max(0, Math.Min(MaxPktSize, n - p * MaxPktSize))).CopyTo(xfer[0], 8 * p + 4);
+                    }
+                    at += n;
+                    Signal(xfer[2], true);
+                }
+            }
+        }
+
+        private static void Signal(byte[] ov, bool set)
+        {
+            using (EventWaitHandle e = new EventWaitHandle(false, EventResetMode.AutoReset))
+            {
+                SafeWaitHandle own = e.SafeWaitHandle;
+                e.SafeWaitHandle = new SafeWaitHandle(new IntPtr(BitConverter.ToInt64(ov, 0)), false);
+                if (set) e.Set(); else e.Reset();
+                own.Dispose();
+            }
+        }
     }
 }

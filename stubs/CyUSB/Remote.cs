@@ -14,22 +14,39 @@ namespace CyUSB
     /// when it was carried out and the data asked for. The remote keeps its carriage position on its
     /// 2.1 in of travel, the scan begin and end, and its memory in its file: an 8-byte ID, its ID chip
     /// (EEPROM 0, 128 bytes, holding the assembly record) and four 32 KB flash EEPROMs (1 to 4),
-    /// erased when the file is new. A scan moves the carriage to the scan end and reports the scan
-    /// completed (opcode 16002) with no samples, as nothing is under its laser.
+    /// erased when the file is new. Its scanner sweeps 50 times a second, forth and back; a scan
+    /// (opcode 6) moves the carriage from the scan begin to the scan end, 0.01 in a sweep, and a
+    /// stationary scan (opcode 7 with 1) sweeps where the carriage stands until opcode 7 with 0
+    /// stops it; both are reported completed (opcode 16002), an abort (opcode 0) stops them
+    /// unreported. Each sweep goes out on the isochronous stream as the samples under the laser,
+    /// a 16-bit word each: 0x3000 set, 0x8000 on the sweeps back, the level in the low 12 bits, and
+    /// ends when the next sweep's first sample comes. The level is the scene's grey value, 0 (dark)
+    /// with no scene. The scene, read at each scan's start, is 8-bit grey values row after row,
+    /// each row (width values, the whole file when no width is given) one sweep's samples, the
+    /// rows laid evenly along the travel; with no scene a sweep is 8000 dark samples.
     /// </summary>
     internal class Remote
     {
         private const int Header = 28, IdChip = 128, Chip = 32768;
         private const double Travel = 2.1;
+        private const int SweepMs = 20, SweepsPerInch = 100, DarkSweep = 8000, MaxSweep = 11000;
 
-        private readonly string path;
+        private readonly string path, scene;
+        private readonly int width;
         private readonly byte[] image;
         private readonly Queue<KeyValuePair<DateTime, byte[]>> answers = new Queue<KeyValuePair<DateTime, byte[]>>();
         private double pos, scanBeg, scanEnd = Travel;
+        private Thread scanner;
+        private volatile bool stopScan;
 
-        internal Remote(string path)
+        /// <summary>The sample stream (isochronous IN).</summary>
+        internal readonly CyIsocEndPoint Stream = new CyIsocEndPoint();
+
+        internal Remote(string path, string scene, int width)
         {
             this.path = path;
+            this.scene = scene;
+            this.width = width;
             image = File.Exists(path) ? File.ReadAllBytes(path) : new byte[0];
             if (image.Length != 8 + IdChip + 4 * Chip)
             {
@@ -53,6 +70,10 @@ namespace CyUSB
             }
             byte[] reply = new byte[0];
             bool done = true;
+            if (op == 0 || op == 6 || op == 7)
+            {
+                StopScan();
+            }
             lock (image)
             {
                 switch (op)
@@ -95,16 +116,68 @@ namespace CyUSB
                     case 2017: case 2018: case 2022: pos = 0.0; break;
                     case 2019: case 2023: pos = Travel; break;
                     case 2020: pos = scanBeg; break;
-                    case 2021: case 6: pos = scanEnd; break;
+                    case 2021: pos = scanEnd; break;
+                    case 6: StartScan(cdb, scanBeg, scanEnd, Math.Max(1, (int)Math.Round(Math.Abs(scanEnd - scanBeg) * SweepsPerInch))); break;
+                    case 7: if (BitConverter.ToInt16(items[0], 0) != 0) StartScan(cdb, pos, pos, -1); break;
                 }
                 pos = Math.Max(0.0, Math.Min(Travel, pos));
                 Answer(cdb, op, done, reply);
-                if (op == 6 || (op == 7 && BitConverter.ToInt16(items[0], 0) == 0))
+                if (op == 7 && BitConverter.ToInt16(items[0], 0) == 0)
                 {
                     Answer(cdb, 16002, true, new byte[0]);
                 }
             }
             return true;
+        }
+
+        /// <summary>Sweeps from the carriage at from to to, count sweeps (until stopped when count is -1).</summary>
+        private void StartScan(byte[] cdb, double from, double to, int count)
+        {
+            byte[] rows = scene != null && File.Exists(scene) ? File.ReadAllBytes(scene) : new byte[0];
+            int w = Math.Min(width > 0 ? width : rows.Length, MaxSweep);
+            stopScan = false;
+            scanner = new Thread(() =>
+            {
+                int k = 0;
+                for (; count < 0 ? !stopScan : (k < count && !stopScan); k++)
+                {
+                    Thread.Sleep(SweepMs);
+                    double at;
+                    lock (image)
+                    {
+                        at = pos = count < 0 ? pos : from + (to - from) * k / count;
+                    }
+                    int row = w == 0 || rows.Length < w ? -1 : (int)Math.Round(at / Travel * (rows.Length / w - 1));
+                    byte[] sweep = new byte[2 * (row < 0 ? DarkSweep : w)];
+                    for (int i = 0; i < sweep.Length / 2; i++)
+                    {
+                        // Back sweeps see the row from its end.
+                        int level = row < 0 ? 0 : rows[row * w + ((k & 1) == 0 ? i : w - 1 - i)];
+                        BitConverter.GetBytes((ushort)(0x3000 | ((k & 1) << 15) | level)).CopyTo(sweep, 2 * i);
+                    }
+                    Stream.Deliver(sweep);
+                }
+                Stream.Deliver(BitConverter.GetBytes((ushort)(0x3000 | ((k & 1) << 15))));
+                if (count >= 0 && !stopScan)
+                {
+                    lock (image)
+                    {
+                        pos = to;
+                        Answer(cdb, 16002, true, new byte[0]);
+                    }
+                }
+            });
+            scanner.IsBackground = true;
+            scanner.Start();
+        }
+
+        private void StopScan()
+        {
+            stopScan = true;
+            if (scanner != null)
+            {
+                scanner.Join();
+            }
         }
 
         /// <summary>The next block for the host, null when none comes within timeOut ms.</summary>

@@ -1,8 +1,9 @@
 // Stand-in for the native verification engine's managed wrapper (TcCoreManaged): measurements
 // on the image in the camera rows or on the laser scans: histograms, focus, reflectance levels
-// for calibration, exposure.
+// for calibration, laser flatness tables, exposure.
 using System;
 using System.Drawing;
+using System.IO;
 using System.Runtime.InteropServices;
 
 namespace TruCheckCoreManaged
@@ -215,6 +216,34 @@ namespace TruCheckCoreManaged
             uint t = Threshold(h);
             v0 = (int)Mean(h, 0, (int)t);
             v1 = (int)Mean(h, (int)t + 1, 255);
+        }
+
+        /// <summary>
+        /// A flatness calibration run (the program sets use_flatness_correction and 1D module
+        /// centres for it): the mean level at each sample of the forward scans, and of the reverse
+        /// scans, becomes that direction's flatness table. A direction with no scans, or with a
+        /// level at or below the dark level v0 (nothing there to correct), keeps its table.
+        /// </summary>
+        void WriteFlatnessTables(int scanCount)
+        {
+            int forward = css != null ? css.forwardSos : 1;
+            for (int d = 0; d < 2; d++)
+            {
+                long[] sum = null;
+                int n = 0;
+                for (int i = 0; i < Math.Min(scanCount, ScanSlots); i++)
+                {
+                    byte direction;
+                    byte[] samples = Scan(i, out direction);
+                    if (samples.Length == 0 || (direction == forward) != (d == 0)) continue;
+                    if (sum == null || samples.Length < sum.Length) Array.Resize(ref sum, samples.Length);
+                    for (int k = 0; k < sum.Length; k++) sum[k] += samples[k];
+                    n++;
+                }
+                if (n == 0) continue;
+                byte[] table = Array.ConvertAll(sum, s => (byte)(s / n));
+                if (Array.TrueForAll(table, level => level > v0)) File.WriteAllBytes(FlatnessFile(d), table);
+            }
         }
 
         public int FoundForwardScan() { return forwardFound ? 1 : 0; }

@@ -275,6 +275,7 @@ namespace TruCheckCoreManaged
         {
             var r = new SymbolResult { Laser = true, Message = "(no symbol found)" };
             scanCount = Math.Min(scanCount, ScanSlots);
+            if (settings != null && settings.use_flatness_correction && useModCenters[1] != 0) WriteFlatnessTables(scanCount);
             int width = 0;
             for (int i = 0; i < scanCount; i++) width = Math.Max(width, ((int*)scanLens)[i]);
             lastWidth = width;

@@ -12,7 +12,7 @@ namespace TruCheckCoreManaged
 {
     public unsafe partial class TcCoreManaged : IDisposable
     {
-        const int ScanSlots = 128;
+        const int ScanSlots = 1000;   // as many scans as the program's laser image has rows
         const int SamplesPerScan = 11000;
 
         uint rows, cols;
@@ -290,12 +290,17 @@ namespace TruCheckCoreManaged
             }
         }
 
-        /// <summary>Laser flatness correction tables, looked for beside the engine's settings.</summary>
+        /// <summary>Both laser flatness tables (see WriteFlatnessTables) are there.</summary>
         public bool GetLaserFlatnessFilesValid()
         {
-            string dir = nativeDir != "" ? nativeDir : ".";
-            return Directory.Exists(dir) && Directory.GetFiles(dir, "*flatness*").Length > 0;
+            return File.Exists(FlatnessFile(0)) && File.Exists(FlatnessFile(1));
         }
+
+        /// <summary>
+        /// The forward (0) or reverse (1) flatness table: beside the engine's settings, under the
+        /// settings name, as the program keeps it with the remote (name_f.dat, name_r.dat).
+        /// </summary>
+        string FlatnessFile(int direction) { return nativeDir + settingsFile + (direction == 0 ? "_f.dat" : "_r.dat"); }
         #endregion
     }
 }

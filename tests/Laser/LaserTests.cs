@@ -2,6 +2,8 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using TruCheckCoreManaged;
+using TruCheckUSB;
 using TruCheckUSB.TruCheckRemote;
 using TruCheckUSB.TruCheckRemote.TruCheckUSBLaser;
 using Xunit;
@@ -134,12 +136,65 @@ namespace Tests.Laser
         [Fact]
         public void Scan_IsReportedFinished()
         {
-            // Nothing is under the stand-in's laser: the scan brings no samples, but it ends.
+            // Nothing is under the stand-in's laser: the scan brings dark samples, and it ends.
             TruRemoteControl remote = Remote();
             ManualResetEvent finished = new ManualResetEvent(false);
             remote.ScanFinishedEvent += source => finished.Set();
+            Assert.True(remote.mSetScanEndPosAbs(0.2, (int)CUnitConvert.DISTANCE.inch, null));
             Assert.True(remote.mBegScan(null));
             Assert.True(finished.WaitOne(5000));
+        }
+
+        // "Number of scans: 1" as ThreadScanCode runs it: LaserPanel.BeginScan(1) starts a
+        // stationary scan and stops it when five scans have come (the first is dropped); ZendaNor
+        // puts each scan's samples into the engine's scan slots, leaves out the last two and has
+        // the engine verify them.
+        [Fact]
+        public unsafe void OneScanVerify_DecodesTheCode128UnderTheLaser()
+        {
+            bool[] bars = new ZXing.OneD.Code128Writer().encode("TRU-14");
+            byte[] row = new byte[(bars.Length + 20) * 3];
+            for (int i = 0; i < row.Length; i++)
+                row[i] = (byte)(i >= 30 && i < 30 + bars.Length * 3 && bars[i / 3 - 10] ? 20 : 230);
+            Environment.SetEnvironmentVariable("CYUSB_DEVICES", Path.Combine(dir, "remote.flash") + "," + File("scene.raw", row));
+            TruRemoteControl remote = Remote();
+            SystemSettings settings = new SystemSettings { activeContext = SystemSettings.ContextType.Context1D };
+            using (TcCoreManaged tcObj = new TcCoreManaged(1, 1))
+            {
+                tcObj.UpdateCSSFromActiveContext(settings, true, 0);
+                tcObj.InitLaserNewDecode();
+                int scanCount = 0, numScansToAcquire = 1 + 4;
+                ManualResetEvent finished = new ManualResetEvent(false);
+                remote.ScanDataEvent += (samples, scanNum, scanDir) =>
+                {
+                    if (scanNum >= 2)
+                    {
+                        for (int i = 0; i < samples.Length; i++)
+                            ((byte*)tcObj.GetImageScansArray()[scanCount])[i] = (byte)Math.Min((int)samples[i], 254);
+                        ((byte*)tcObj.GetImageScansArray()[scanCount])[samples.Length - 1] &= 0xFE;
+                        ((byte*)tcObj.GetImageScansArray()[scanCount])[samples.Length - 1] |= scanDir;
+                        tcObj.GetScanLenArray()[scanCount++] = samples.Length;
+                    }
+                    if (--numScansToAcquire == 0)
+                        remote.mBegStaticScan(null, 0);
+                };
+                remote.ScanFinishedEvent += source => finished.Set();
+                Assert.True(remote.mBegStaticScan(null, 1));
+                Assert.True(finished.WaitOne(5000));
+
+                string restore = Directory.GetCurrentDirectory();
+                Directory.SetCurrentDirectory(dir);
+                try
+                {
+                    tcObj.VerifySymbolWrap(settings, true, 0, (uint)(scanCount - 2), 0, 0, 0, 0, DateTime.Now, settings.currentMode, 0);
+                }
+                finally
+                {
+                    Directory.SetCurrentDirectory(restore);
+                }
+                Assert.Equal(1, tcObj.Decoded1D());
+                Assert.Equal("TRU-14", new string(tcObj.ResultOverallData()));
+            }
         }
 
         [Fact]

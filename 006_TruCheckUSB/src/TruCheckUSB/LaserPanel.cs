@@ -2027,7 +2027,7 @@ namespace TruCheckUSB
 
         private void TruRemoteControl_PlugNPlayEvent(Object device, DeviceMessage eventType)
         {
-            if (eventType == DeviceMessage.Attached)
+            if (eventType == DeviceMessage.Removed)
             {
                 this.isUnitConnected = false;
                 OnDeviceChanged(eventType);

@@ -1051,9 +1051,19 @@ namespace TruCheckUSB
             shadingState = activeRemotePanel.ImageCorrection;
             activeRemotePanel.ImageCorrection = false;
 
+            int blackLevel = truCheckCamera.WhiteBalanceCalibration();
+            if (blackLevel < 0)
+            {
+                // No frame was captured: the calibration and its file stay as they were.
+                activeRemotePanel.ImageCorrection = shadingState;
+                SetLighting(cachedLight);
+                ShowMessageBox("Image capture failed during the advanced calibration.\nThe previous calibration is kept.", "Calibration Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
+
             // Every slot gets the same black correction as slot 0. dpmCalSettings must already
             // hold a non-null entry for each slot, or this throws.
-            dpmCalSettings[0].correctionV0 = truCheckCamera.WhiteBalanceCalibration();
+            dpmCalSettings[0].correctionV0 = blackLevel;
 
             dpmCalSettings[1].correctionV0 = dpmCalSettings[0].correctionV0;
 

@@ -178,7 +178,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
         /// Shading calibration on a white target. A frame with the lights off gives the black
         /// level, one with them on the white reference; each pixel's gain brings its white level
         /// above black to the frame's mean. The gains are saved to wilFilePath and loaded, and the
-        /// black level is returned.
+        /// black level is returned; -1 when a frame could not be captured (wilFilePath is then left
+        /// as it was).
         /// </summary>
         public unsafe Int32 WhiteBalanceCalibration(String wilFilePath, String oldWilFilePath)
         {
@@ -193,6 +194,10 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
             finally
             {
                 inShadingCalibration = false;
+            }
+            if (dark == null || white == null)
+            {
+                return -1;
             }
 
             Int64 sum = 0;
@@ -221,6 +226,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
             return black;
         }
 
+        /// <summary>A frame with the lights on or off; null when the capture fails.</summary>
         private Byte[] CaptureCalibrationFrame(Boolean turnOnLights)
         {
             if (FncCaptureImage != null)
@@ -229,7 +235,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
             }
             if (CaptureImage(1) != 0)
             {
-                throw new Exception("Image capture failed during the advanced calibration.");
+                return null;
             }
             Byte[] frame = new Byte[imageWidth * imageHeight];
             Marshal.Copy(GetImageMem(), frame, 0, frame.Length);
