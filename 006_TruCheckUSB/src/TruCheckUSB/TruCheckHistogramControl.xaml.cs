@@ -93,10 +93,9 @@ namespace TruCheckUSB
         {
             float total = 0.0f;
             float mean = 0.0f;
-            // The dark class runs from minIndex through the threshold inclusive. The light class
-            // starts at threshold+1 and stops before maxIndex, so the last non-zero bin is left
-            // out of the light mean. If a class holds no counts, total is 0 and the division
-            // yields NaN.
+            // The dark class runs from minIndex through the threshold inclusive, the light class
+            // from threshold+1 through maxIndex inclusive. If a class holds no counts, total is 0
+            // and the division yields NaN.
             for (int i = minIndex; i < this.histogramData.globalThreshold + 1; i++)
             {
                 total += this.symbolHistogramData[i];
@@ -107,7 +106,7 @@ namespace TruCheckUSB
             this.symbologyDarkMean = (uint)(mean + 0.5f);
             total = 0;
             mean = 0;
-            for (uint i = this.histogramData.globalThreshold + 1; i < maxIndex; i++)
+            for (uint i = this.histogramData.globalThreshold + 1; i <= maxIndex; i++)
             {
                 total += this.symbolHistogramData[i];
                 mean += i * this.symbolHistogramData[i];
@@ -142,7 +141,7 @@ namespace TruCheckUSB
                 this.centersOfSymbolsDarkMean = (uint)(mean + 0.5f);
                 total = 0;
                 mean = 0;
-                for (uint i = this.histogramData.globalThreshold + 1; i < maxIndex; i++)
+                for (uint i = this.histogramData.globalThreshold + 1; i <= maxIndex; i++)
                 {
                     total += this.centersHistogramData[i];
                     mean += i * this.centersHistogramData[i];
