@@ -377,7 +377,8 @@ namespace TruCheckMulti {
             // the Original, Black and White, and Blurred images.
             switch (btn.ButtonIndex) {
                 case 2:
-                    zendaNor.ShowDiagnosticImage(lastImage, enlarge, showGrid, symbolID);
+                    enlarge = !enlarge;
+                    zendaNor.ShowDiagnosticImage(lastImage, enlarge, isGridEnabled ? showGrid : (byte)0x0, symbolID);
                     break;
                 case 3:
                     // Grids are drawn only for Aztec, Data Matrix, MaxiCode and QR. For any other
@@ -390,7 +391,7 @@ namespace TruCheckMulti {
                     if (isGridEnabled) {
                         toolBarBtn4.IsChecked = false;
                         isGridEnabled = false;
-                        zendaNor.ShowDiagnosticImage(lastImage, enlarge, showGrid, symbolID);
+                        zendaNor.ShowDiagnosticImage(lastImage, enlarge, 0x0, symbolID);
                     } else {
                         toolBarBtn4.IsChecked = true;
                         isGridEnabled = true;
@@ -501,7 +502,7 @@ namespace TruCheckMulti {
                         gridModesContextMenu.PlacementTarget = toolBarBtn4;
                         gridModesContextMenu.Placement = System.Windows.Controls.Primitives.PlacementMode.Bottom;
                         gridModesContextMenu.IsOpen = !gridModesContextMenu.IsOpen;
-                        menuItem5.Visibility = System.Windows.Visibility.Collapsed;
+                        menuItem5.Visibility = settings.printAs9132 ? System.Windows.Visibility.Visible : System.Windows.Visibility.Collapsed;
                     }
                     else
                     {
