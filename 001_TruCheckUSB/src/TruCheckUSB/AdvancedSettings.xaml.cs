@@ -116,7 +116,15 @@ namespace TruCheckUSB
             }
             else
             {
-                control.SetPixDimension(Convert.ToInt32(pixelMil.Text));
+                try
+                {
+                    control.SetPixDimension(Convert.ToInt32(pixelMil.Text));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Check Value of Pix Mil!!!\n" + ex.Message, "Error",
+                        MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                }
             }
         }
 
@@ -143,7 +151,15 @@ namespace TruCheckUSB
             }
             else
             {
-                control.SetMilFactor(Convert.ToUInt32(milFactor.Text));
+                try
+                {
+                    control.SetMilFactor(Convert.ToUInt32(milFactor.Text));
+                }
+                catch (Exception ex)
+                {
+                    MessageBox.Show("Check Value of Mil Factor!!!\n" + ex.Message, "Error",
+                        MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+                }
             }
         }
 
@@ -203,7 +219,15 @@ namespace TruCheckUSB
             control.SetFocusWarningSuppress(GetResult(suppressFocusPopUp.IsChecked));
             control.SetEnableECCfailGrid(GetResult(enableECCfailGrid.IsChecked));
             control.SetSettingEnable2DQuickDecode(GetResult(cbQuickDmxDecode.IsChecked));
-            control.SetFocusSpotShutter((Convert.ToSingle(focusSpotShutter.Text)));
+            try
+            {
+                control.SetFocusSpotShutter((Convert.ToSingle(focusSpotShutter.Text)));
+            }
+            catch (Exception)
+            {
+                MessageBox.Show("Please check focus spot shutter value.", "Error",
+                    MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.OK);
+            }
             Close();
         }
 
@@ -230,10 +254,10 @@ namespace TruCheckUSB
         private void CheckFocus_Click(object sender, RoutedEventArgs e)
         {
             focusActive = true;
-            // Runs on the UI thread until Done is clicked. The empty Background-priority Invoke
+            // Runs on the UI thread until Done is clicked or the window closes. The empty Background-priority Invoke
             // below lets pending input and rendering run first. That is what updates the label and
             // lets the Done click clear focusActive.
-            while (focusActive)
+            while (focusActive && IsVisible)
             {
                 float focusPointValue = control.CheckWaveletFocus();               
                 lblFocusValue.Text = "Focus Value : " + Convert.ToString(focusPointValue);
