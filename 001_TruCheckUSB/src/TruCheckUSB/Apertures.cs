@@ -113,7 +113,7 @@ namespace TruCheckUSB
                         if (isValid == true && Name != ApplicationInfo.TCControl.StringResources["apertureNA"].ToString() && Name.ToLower() != "n/a")
                         {
                             #region MinHighRestrictionCheck
-                            if (isDimMax)
+                            if (isDimMax && !((DimMinValue.Trim().ToLower() == "n/a") || (DimMinValue.Trim() == ApplicationInfo.TCControl.StringResources["apertureNA"].ToString())))
                             {
                                 String tempValue="";
                                 if (DimMinValue.Trim().ToLower().Contains(" mil"))
@@ -137,7 +137,7 @@ namespace TruCheckUSB
                             }
                             #endregion
                             #region MaxLowRestrictionCheck
-                            if (isDimMin)
+                            if (isDimMin && !((DimMaxValue.Trim().ToLower() == "n/a") || (DimMaxValue.Trim() == ApplicationInfo.TCControl.StringResources["apertureNA"].ToString())))
                             {
                                 String tempValue = "";
                                 if (DimMaxValue.Trim().ToLower().Contains(" mil"))
