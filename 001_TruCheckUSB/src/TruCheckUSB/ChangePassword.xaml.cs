@@ -46,7 +46,7 @@ namespace TruCheckUSB
                 return;
             }
 
-            if (!oldPassword.Password.Equals(systemSettings.userPass) && !oldPassword.Password.Equals("MASTER_PASSWORD_PLACEHOLDER"))
+            if (!oldPassword.Password.Equals(systemSettings.userPass))
             {
                 MessageBox.Show("Incorrect password.\nPlease check.", "Error", MessageBoxButton.OK, MessageBoxImage.Stop);
                 return;
