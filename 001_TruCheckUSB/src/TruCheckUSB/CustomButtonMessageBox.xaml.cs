@@ -257,6 +257,7 @@ namespace TruCheckUSB
                 throw new InvalidOperationException("Only 6 buttons, not " + ButtonNames.Count + ", can fit in the CustomButtonMessageBox form.");
             }
 
+            pressedButton = null;
             TitleText = Title;
             MessageBody = Message;
             // Stored by reference, not copied; the click handlers read the caller's list while the
