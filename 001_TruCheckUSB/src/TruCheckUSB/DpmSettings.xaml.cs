@@ -230,9 +230,8 @@ namespace TruCheckUSB
             //Lighting Configuration selection based on ISO15415 restriction
             if (!systemSettings.enableDpmGrade && systemSettings.printAve)
             {
-                // With print averaging but no DPM grading, only 45Q and 30Q may be saved. Select
-                // All can still tick the locked boxes, so they are cleared here and the dialog
-                // stays open.
+                // With print averaging but no DPM grading, only 45Q and 30Q may be saved. Any
+                // ticked directional or specular box is cleared here and the dialog stays open.
                 if (GetResult(eastWest.IsChecked) || GetResult(northSouth.IsChecked)
                     || GetResult(north.IsChecked) || GetResult(south.IsChecked)
                     || GetResult(east.IsChecked) || GetResult(west.IsChecked) || GetResult(specular90.IsChecked))
@@ -394,21 +393,21 @@ namespace TruCheckUSB
         {
             q45.IsChecked = true;
             retValue.SetValue((short)1, 1);
-            q30.IsChecked = true;
+            q30.IsChecked = q30.IsEnabled;
             retValue.SetValue((short)1, 9);
-            eastWest.IsChecked = true;
+            eastWest.IsChecked = eastWest.IsEnabled;
             retValue.SetValue((short)1, 10);
-            northSouth.IsChecked = true;
+            northSouth.IsChecked = northSouth.IsEnabled;
             retValue.SetValue((short)1, 11);
-            north.IsChecked = true;
+            north.IsChecked = north.IsEnabled;
             retValue.SetValue((short)1, 12);
-            south.IsChecked = true;
+            south.IsChecked = south.IsEnabled;
             retValue.SetValue((short)1, 13);
-            east.IsChecked = true;
+            east.IsChecked = east.IsEnabled;
             retValue.SetValue((short)1, 14);
-            west.IsChecked = true;
+            west.IsChecked = west.IsEnabled;
             retValue.SetValue((short)1, 15);
-            specular90.IsChecked = true;
+            specular90.IsChecked = specular90.IsEnabled;
             retValue.SetValue((short)1, 16);
         }
 
