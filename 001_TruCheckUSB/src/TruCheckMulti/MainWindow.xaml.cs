@@ -31,6 +31,7 @@ namespace TruCheckMulti
         /// checks it.
         /// </summary>
         private System.Boolean isExcelOn;
+        private System.Boolean jobOverwriteDeclined;
         private Microsoft.Office.Interop.Excel.Range activeCell;
         private Microsoft.Office.Interop.Excel.Sheets sheetCollection;
         private Microsoft.Office.Interop.Excel._Workbook pBook;
@@ -897,6 +898,7 @@ namespace TruCheckMulti
                     // 5 archives.
                     case 1: //Load select new job
                         CallExcel(false, excelDialog.targetPath, excelDialog.sourcePath, excelDialog.newJob);
+                        if (jobOverwriteDeclined) break;
                         ValidateOperatorRoll(excelDialog.operStr, excelDialog.rollStr);
                         oArgs[1] = excelDialog.operStr;
                         oArgs[2] = excelDialog.rollStr;
@@ -1038,6 +1040,7 @@ namespace TruCheckMulti
         private void CallExcel(System.Boolean isClosing, System.String path, System.String source, System.Boolean createJob)
         {
             bool overWrite = false;
+            jobOverwriteDeclined = false;
             // Declining the overwrite prompt returns with the open workbook left as it was.
             if (createJob && System.IO.File.Exists(path))
             {
@@ -1046,6 +1049,7 @@ namespace TruCheckMulti
                 if (System.Windows.MessageBox.Show(jobAlreadyExistsMessage,
                     warningTitle, System.Windows.MessageBoxButton.YesNo, MessageBoxImage.Warning) == System.Windows.MessageBoxResult.No)
                 {
+                    jobOverwriteDeclined = true;
                     return;
                 }
                 overWrite = true;
@@ -1106,9 +1110,9 @@ namespace TruCheckMulti
                     this.sheetCollection = (Microsoft.Office.Interop.Excel.Sheets)this.pBook.Worksheets;
                     this.wbSheet = (Microsoft.Office.Interop.Excel._Worksheet)this.sheetCollection["Main"];
                     this.activeCell = wbSheet.get_Range(this.ConvertExcelNumericColumnToLetters(3, 3), this.ConvertExcelNumericColumnToLetters(3, 3));
-                    this.operatorNum = (string)this.activeCell.Value2;
+                    this.operatorNum = Convert.ToString((object)this.activeCell.Value2);
                     this.activeCell = wbSheet.get_Range(this.ConvertExcelNumericColumnToLetters(3, 4), this.ConvertExcelNumericColumnToLetters(3, 4));
-                    this.rollNum = (string)this.activeCell.Value2;
+                    this.rollNum = Convert.ToString((object)this.activeCell.Value2);
                     ValidateOperatorRoll(this.operatorNum, this.rollNum);
                 }
             }

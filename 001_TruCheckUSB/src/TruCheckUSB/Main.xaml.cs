@@ -34,6 +34,7 @@ namespace TruCheckUSB {
         Boolean setupSRPControl;
         Boolean isMilTextVisible;
         Boolean newXlsJobCreatedOpened = false;
+        Boolean jobOverwriteDeclined = false;
         String rollNum;
         string xlsFileName;
         string operatorNum;
@@ -1505,6 +1506,7 @@ namespace TruCheckUSB {
                 ApplicationInfo.InstallUpdate = updateInfo.installUpdate;
                 ApplicationInfo.InstallerFilename = updateInfo.fileName;
                 // Scanning is stopped before the settings are saved with the closing flag.
+                abortLoop = true;
                 zendaNor.AbortScan();
                 zendaNor.SetSystemSettings(currentSystemSettings, true);
                 // The shared control outlives this window, so handlers left attached would keep
@@ -1668,6 +1670,7 @@ namespace TruCheckUSB {
                 switch (frmExcel.buttonClicked) {
                     case 1: // Create Job
                         CallExcel(false, frmExcel.targetPath, frmExcel.sourcePath, frmExcel.newJob);
+                        if (jobOverwriteDeclined) break;
                         ValidateOperatorRoll(frmExcel.operStr, frmExcel.rollStr);
                         getOperatorRoll[1] = frmExcel.operStr;
                         getOperatorRoll[2] = frmExcel.rollStr;
@@ -1810,6 +1813,7 @@ namespace TruCheckUSB {
         /// </summary>
         private void CallExcel(bool isClosing, string path, string source, bool createJob) {
             bool oldFile = false;
+            jobOverwriteDeclined = false;
 
             // Creating a job over an existing file asks first. Answering No returns before
             // anything is closed, so the current job stays open.
@@ -1820,6 +1824,7 @@ namespace TruCheckUSB {
                                     confirmationtite,
                                     MessageBoxButton.YesNo,
                                 MessageBoxImage.Exclamation) == MessageBoxResult.No) {
+                    jobOverwriteDeclined = true;
                     return;
                 }
                 oldFile = true;
@@ -1883,9 +1888,9 @@ namespace TruCheckUSB {
                     sheetCollection = (Excel.Sheets)pBook.Worksheets;
                     wbSheet = (Excel._Worksheet)sheetCollection["Main"];
                     activeCell = wbSheet.get_Range(ConvertExcelNumericColumnToLetters(3, 3), ConvertExcelNumericColumnToLetters(3, 3));
-                    operatorNum = (string)activeCell.Value2;
+                    operatorNum = Convert.ToString((object)activeCell.Value2);
                     activeCell = wbSheet.get_Range(ConvertExcelNumericColumnToLetters(3, 4), ConvertExcelNumericColumnToLetters(3, 4));
-                    rollNum = (string)activeCell.Value2;
+                    rollNum = Convert.ToString((object)activeCell.Value2);
                     ValidateOperatorRoll(operatorNum, rollNum);
                 }
             } else {
