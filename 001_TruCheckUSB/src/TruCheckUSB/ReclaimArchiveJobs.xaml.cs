@@ -87,7 +87,15 @@ namespace TruCheckUSB
                 {
                     // The source and target use the same name, so the file keeps its name in the
                     // other folder.
-                    System.IO.File.Move(activePath + selectedItems[i], archivePath + selectedItems[i]);
+                    try
+                    {
+                        System.IO.File.Move(activePath + selectedItems[i], archivePath + selectedItems[i]);
+                    }
+                    catch (IOException)
+                    {
+                        MessageBox.Show("This job could not be archived. A job with the same name may already exist in the archive folder.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                        continue;
+                    }
                     activeJobs.Items.Remove(selectedItems[i]);
                     archivedJobs.Items.Add(selectedItems[i]);
                 }
@@ -115,8 +123,16 @@ namespace TruCheckUSB
 
             for (int i = 0; i < selectedItems.Length; i++)
             {
-                System.IO.File.Move(archivePath + selectedItems[i], activePath + selectedItems[i]);
-                archivedJobs.Items.Remove(selectedItems[i]);
+                try
+                {
+                    System.IO.File.Move(archivePath + selectedItems[i], activePath + selectedItems[i]);
+                    archivedJobs.Items.Remove(selectedItems[i]);
+                }
+                catch (IOException)
+                {
+                    activeJobs.Items.Remove(selectedItems[i]);
+                    MessageBox.Show("This job could not be reclaimed. It may be open, or a job with the same name may already be active.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                }
             }
         }
 
