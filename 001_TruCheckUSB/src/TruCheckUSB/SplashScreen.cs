@@ -40,9 +40,10 @@ namespace TruCheckUSB
         {
             // Only one splash at a time. A call made while one is showing is ignored, and so is
             // its message.
-            if (splashWindow != null)
+            if (splashWindow != null || splashThread != null)
                 return;
 
+            closeWindow = false;
             initialMessage = message;
 
             splashThread = new Thread(ShowForm);
