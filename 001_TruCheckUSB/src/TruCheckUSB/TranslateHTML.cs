@@ -78,7 +78,7 @@ namespace TruCheckUSB
             // Only the leading characters are tested, so top-level elements must follow one
             // another with nothing between them, not even whitespace. Parsing ends at the first
             // thing that is neither tag.
-            while (inputString.Length > 0 && (inputString.IndexOf("<table>", 0, 7) != -1 || inputString.IndexOf("<h1>", 0, 4) != -1))
+            while (inputString.Length > 0 && (inputString.StartsWith("<table>", StringComparison.Ordinal) || inputString.StartsWith("<h1>", StringComparison.Ordinal)))
             {
                 if (inputString.IndexOf("<table>", 0, 7) != -1)//Set up a grid to put elements in
                 {
@@ -209,7 +209,7 @@ namespace TruCheckUSB
 
                             Grid.SetRow(border, rowAlloc);
                             // The heading spans every counted column of the table.
-                            Grid.SetColumnSpan(border, gridCols);
+                            Grid.SetColumnSpan(border, Math.Max(1, gridCols));
                             inputString = inputString.Substring(colIndex + "</h2>".Length);
                             rowAlloc++;
                         }
