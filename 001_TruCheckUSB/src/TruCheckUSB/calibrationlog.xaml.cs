@@ -64,7 +64,8 @@ namespace TruCheckUSB
         {
             try
             {
-                jobRows = logValuesDataSet.Tables["CalibrationLogValue"].Select("");
+                DataTable logTable = logValuesDataSet.Tables["CalibrationLogValue"];
+                jobRows = (logTable != null) ? logTable.Select("") : new DataRow[0];
 
                 //Setup printer document.
                 resultPrinter.DefaultPageSettings.Margins = new Margins(75, 75, 75, 50);
