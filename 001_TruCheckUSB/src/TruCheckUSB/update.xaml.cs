@@ -174,7 +174,12 @@ namespace TruCheckUSB
                         this.stepIncrementSize = 4096;
                         for (ulong i = 0; i < this.downloadFileLength / this.stepIncrementSize; i++)
                         {
-                            this.localFile.Write(this.webFile.ReadBytes((int)this.stepIncrementSize));
+                            byte[] chunk = this.webFile.ReadBytes((int)this.stepIncrementSize);
+                            if (chunk.Length == 0)
+                            {
+                                break;
+                            }
+                            this.localFile.Write(chunk);
                             this.IncrementProgressBar();
                             if (instance.CancellationPending)
                             {
