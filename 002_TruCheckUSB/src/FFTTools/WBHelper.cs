@@ -64,6 +64,7 @@ namespace FFTTools
             catch (Exception ex)
             {
                 exception = ex;
+                throw;
             }
             finally
             {
@@ -108,6 +109,7 @@ namespace FFTTools
             catch (Exception ex)
             {
                 exception = ex;
+                throw;
             }
             finally
             {

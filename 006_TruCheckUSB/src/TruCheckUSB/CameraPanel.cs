@@ -232,8 +232,14 @@ namespace TruCheckUSB
             string oldWilFilePath = workingDir + "oldwcal.dat";
 
             usbCamera.FncCaptureImage += usbCamera_FncCaptureImage;
-            returnValue = usbCamera.WhiteBalanceCalibration(wilFilePath, oldWilFilePath);
-            usbCamera.FncCaptureImage -= usbCamera_FncCaptureImage;
+            try
+            {
+                returnValue = usbCamera.WhiteBalanceCalibration(wilFilePath, oldWilFilePath);
+            }
+            finally
+            {
+                usbCamera.FncCaptureImage -= usbCamera_FncCaptureImage;
+            }
 
             return returnValue;
         }

@@ -1051,7 +1051,19 @@ namespace TruCheckUSB
             shadingState = activeRemotePanel.ImageCorrection;
             activeRemotePanel.ImageCorrection = false;
 
-            int blackLevel = truCheckCamera.WhiteBalanceCalibration();
+            int blackLevel;
+            try
+            {
+                blackLevel = truCheckCamera.WhiteBalanceCalibration();
+            }
+            catch (Exception ex)
+            {
+                // The shading file could not be written.
+                activeRemotePanel.ImageCorrection = shadingState;
+                SetLighting(cachedLight);
+                ShowMessageBox("The advanced calibration file could not be saved.\n" + ex.Message, "Calibration Error", MessageBoxButton.OK, MessageBoxImage.Hand);
+                return;
+            }
             if (blackLevel < 0)
             {
                 // No frame was captured: the calibration and its file stay as they were.
