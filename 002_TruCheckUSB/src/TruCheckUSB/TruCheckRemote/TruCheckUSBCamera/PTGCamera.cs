@@ -45,6 +45,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 					melremexCam.SetTriggerMode(trigMode);
 				}
 				melremexCam.Disconnect();
+				isCameraOpen = false;
 			}
 		}
 
@@ -93,12 +94,13 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 					configuration.grabMode = GrabMode.DropFrames;
 					configuration.grabTimeout = 1000;
 					melremexCam.SetConfiguration(configuration);
-					// Only models whose name contains "Chameleon" get a fixed video mode and
-					// StartCapture here. Other models reach RetrieveBuffer without a StartCapture
-					// in this method.
+					// Only models whose name contains "Chameleon" get a fixed video mode here.
+					// Models whose name contains "Flea" or "Chameleon" get StartCapture here; other
+					// models reach RetrieveBuffer without a StartCapture in this method.
 					if (camInfo.modelName.Contains("Flea"))
 					{
 						cameraType = PTGCameraType.Firewire;
+						melremexCam.StartCapture();
 					}
 					else if (camInfo.modelName.Contains("Chameleon"))
 					{
@@ -116,6 +118,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 			}
 			catch (Exception ex)
 			{
+				isCameraOpen = false;
 				IDisposable disposable = ex as IDisposable;
 				if (disposable != null)
 				{
