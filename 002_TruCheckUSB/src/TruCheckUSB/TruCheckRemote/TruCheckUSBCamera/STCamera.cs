@@ -53,6 +53,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
                 // The image buffer is released through the native module, so it must not be used
                 // after ExitCamera.
                 Module1.delete(imgBuffer);			// delete our imgBuffer
+                cameraHandle = (Int32*)-1;                      // mark "no camera"
             }
         }
 
