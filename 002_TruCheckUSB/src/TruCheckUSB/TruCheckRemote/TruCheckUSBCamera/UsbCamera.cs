@@ -402,7 +402,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
                     handler(bmOut);
                 }
 
-                outStream.Dispose();
+                // outStream stays open: bmOut reads from it for as long as a handler keeps it.
                 bm.Dispose();
             }
         }
