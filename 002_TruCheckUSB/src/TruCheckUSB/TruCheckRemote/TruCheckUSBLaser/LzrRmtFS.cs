@@ -289,6 +289,12 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                 }
                 else
                 {
+                    if (pMemMap.mMemAddrLoc < ((WFSMemoryMap)(m_hStorageMediumMap[0])).mMemAddrLoc)
+                    {
+                        m_hStorageMediumMap.Insert(0, pMemMap);
+                        bRetVal = true;
+                        return bRetVal;
+                    }
                     for (Cnt = 1; Cnt < m_hStorageMediumMap.Count; Cnt++)
                     {
                         // The comparison is strict, so an entry whose address equals an existing
@@ -537,7 +543,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                     if (hThis.m_PrevFatRecAddr != nfte)
                     {
                         hThis.m_PrevFatRecAddr = nfte;
-                        if (bMarkDirty) hBack.m_bDirty = true;
+                        if (bMarkDirty) hThis.m_bDirty = true;
                     }
                 }
                 else
@@ -563,7 +569,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                     if (hNext.m_PrevFatRecAddr != nfte)
                     {
                         hNext.m_PrevFatRecAddr = nfte;
-                        if (bMarkDirty) hThis.m_bDirty = true;
+                        if (bMarkDirty) hNext.m_bDirty = true;
                     }
                 }
                 else
