@@ -150,8 +150,9 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                         wvfm.m_duty_cycle *= 100.0;
 
                         indx = 0;
-                        // Emits whole high/low periods. The body runs at least once and stops once
-                        // another full period would pass nBufrSz.
+                        // Emits whole high/low periods. The body runs when one full period fits in
+                        // the buffer and stops once another full period would pass nBufrSz.
+                        if (0 < numCounts && numCounts <= m_hBufr.Length)
                         do
                         {
                             if (0 < pulBufrAndReloadLengths)
