@@ -178,6 +178,11 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
           this.ep2ThreadExitEvent.Set();
           this.threadEP2In.Join();
         }
+        if ((null != this.threadProcessScan) && this.threadProcessScan.IsAlive)
+        {
+          this.ep2DataThreadExitEvent.Set();
+          this.threadProcessScan.Join();
+        }
       //   NEW SCAN STARTED
         if (null != this.sBuilder)
         {
@@ -208,6 +213,10 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
           // stops it. The consumer is a background thread.
           this.threadEP2In.IsBackground = false;
           this.threadEP2In.Start();
+        }
+        else
+        {
+          this.ep2ThreadReadyEvent.Set();
         }
       }
 
@@ -431,7 +440,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             if (!this.isDebugDevice)
             {
                this.StartEP2InThread();
-               // Blocks until the transfers are queued and the consumer is listening. Only then is
+               // Blocks until the transfers are queued and the consumer is listening, or the reader
+               // cannot start. Only then is
                // begin-scan (opcode 6) sent, so the first scan data has somewhere to go.
                this.ep2ThreadReadyEvent.WaitOne();
             }
@@ -768,6 +778,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
           }
         finally
         {
+            this.ep2ThreadReadyEvent.Set();
             // Runs on every exit, including exceptions. It reports the elapsed acquisition time in
             // milliseconds as a NotificationEvent on the thread pool.
             long time = this.scanAcquireTimer.ElapsedMilliseconds;
