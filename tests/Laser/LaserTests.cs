@@ -54,17 +54,20 @@ namespace Tests.Laser
             return remote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_READ, Path.Combine(dir, "LRFS", name), null);
         }
 
-        [Fact]
-        public void FileWrittenToRemote_ReadsBackWhole_AfterRestart()
+        [Theory]
+        [InlineData("a_s.dat")]
+        // A name with a non-ASCII letter takes more bytes in the record than it has characters.
+        [InlineData("\u00e4_s.dat")]
+        public void FileWrittenToRemote_ReadsBackWhole_AfterRestart(string name)
         {
             // Larger than the first chip's 28672 bytes, so it runs onto the second chip.
             byte[] data = Bytes(30000, 1);
             Directory.CreateDirectory(Path.Combine(dir, "LRFS"));
-            Assert.True(Remote().mTruRmtFile((int)TRUL_FILE_OPTS.FILE_WRITE, File("a_s.dat", data), null));
+            Assert.True(Remote().mTruRmtFile((int)TRUL_FILE_OPTS.FILE_WRITE, File(name, data), null));
             TruRemoteControl.CleanUp();
 
-            Assert.True(Read(Remote(), "a_s.dat"));
-            Assert.Equal(data, System.IO.File.ReadAllBytes(Path.Combine(dir, "LRFS", "a_s.dat")));
+            Assert.True(Read(Remote(), name));
+            Assert.Equal(data, System.IO.File.ReadAllBytes(Path.Combine(dir, "LRFS", name)));
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Text;
 
 using TruCheckUSB.TruCheckAPI.TruCheckAPI_Core;
 
@@ -139,9 +140,20 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         }
 
 
+        private static int StringSizeInBytes(string s)
+        {
+            int byteCount = Encoding.UTF8.GetByteCount(s);
+            int prefix = 1;
+            for (uint v = (uint)byteCount; v >= 0x80; v >>= 7)
+            {
+                prefix++;
+            }
+            return prefix + byteCount;
+        }
+
         /// <summary>
-        /// Counts one length-prefix byte plus one byte per character for each string. This matches
-        /// BinaryWriter only for ASCII names shorter than 128 characters. E.g. "a.txt" in "dir": 53
+        /// Counts each string as BinaryWriter writes it: a 7-bit encoded length prefix plus its
+        /// UTF-8 bytes. E.g. "a.txt" in "dir": 53
         /// fixed bytes plus 8 characters gives 61. For revs above 1 the last m_FatByteCnt is
         /// returned unchanged.
         /// </summary>
@@ -150,8 +162,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             if (m_FatRev <= 1)
             {
                 m_FatByteCnt = 1; //for FatRev
-                m_FatByteCnt += m_hStrFileName.Length + 1; //length prefix plus characters of m_hStrFileName;
-                m_FatByteCnt += m_hStrDirectory.Length + 1; //length prefix plus characters of m_hStrDirectory;
+                m_FatByteCnt += StringSizeInBytes(m_hStrFileName); //length prefix plus UTF-8 bytes of m_hStrFileName;
+                m_FatByteCnt += StringSizeInBytes(m_hStrDirectory); //length prefix plus UTF-8 bytes of m_hStrDirectory;
                 m_FatByteCnt += 8; //double m_UTC_JD_Mod;
                 m_FatByteCnt += 4; //int m_FileLength;
                 m_FatByteCnt += 4; //int m_FileSegmentAddr;
