@@ -72,7 +72,7 @@ namespace TruCheckUSB
 
 			// Opening HKLM for writing needs administrator rights, and a refused open throws
 			// instead of returning null.
-			rkh = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", true);
+			rkh = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", false);
 			if (rkh != null)
 			{
 				Names = rkh.GetValueNames();
