@@ -251,8 +251,10 @@ namespace TruCheckMultiControls
             _aoiRect.Width = Math.Abs(topLeft.X - bottomRight.X);
             _aoiRect.Height = Math.Abs(topLeft.Y - bottomRight.Y);
             // The area is arranged directly at the normalized corners, and Canvas.Left and
-            // Canvas.Top are not set here.
+            // Canvas.Top are set to the top left corner.
             _aoiRect.Arrange(new System.Windows.Rect(_topLeft, _bottomRight));
+            Canvas.SetTop(_aoiRect, _topLeft.Y);
+            Canvas.SetLeft(_aoiRect, _topLeft.X);
 
             
         }
