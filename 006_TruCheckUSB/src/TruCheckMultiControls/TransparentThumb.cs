@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls.Primitives;
 using System.Windows.Interop;
@@ -14,12 +15,28 @@ namespace TruCheckMultiControls
     internal class TransparentThumb : Thumb
     {
         private ImageSource _iconSource;
+
+        [DllImport("gdi32.dll")]
+        [return: MarshalAs(UnmanagedType.Bool)]
+        private static extern bool DeleteObject(IntPtr hObject);
+
         public TransparentThumb()
         {
-            _iconSource = Imaging.CreateBitmapSourceFromHBitmap(TruCheckUSB.Properties.Resources.MoveIcon.GetHbitmap(),
-                                                                IntPtr.Zero,
-                                                                Int32Rect.Empty,
-                                                                BitmapSizeOptions.FromEmptyOptions());
+            using (var moveIcon = TruCheckUSB.Properties.Resources.MoveIcon)
+            {
+                IntPtr hBitmap = moveIcon.GetHbitmap();
+                try
+                {
+                    _iconSource = Imaging.CreateBitmapSourceFromHBitmap(hBitmap,
+                                                                        IntPtr.Zero,
+                                                                        Int32Rect.Empty,
+                                                                        BitmapSizeOptions.FromEmptyOptions());
+                }
+                finally
+                {
+                    DeleteObject(hBitmap);
+                }
+            }
 
         }
         protected override Visual GetVisualChild(int index)
