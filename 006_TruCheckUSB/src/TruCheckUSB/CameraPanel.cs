@@ -723,6 +723,8 @@ namespace TruCheckUSB
                 Canvas.SetTop(focusCircle, row - 5 * scaleFactor);
                 Canvas.SetLeft(focusCircle, col - 5 * scaleFactor);
                 Panel.SetZIndex(focusCircle, 2);
+                if (drawFocusCircle)
+                    this.CanvasControl.Children.Add(focusCircle);
             }));
         }
 
@@ -2105,7 +2107,7 @@ namespace TruCheckUSB
                     break;
 
                 case SelectedLighting.AllOffExcept_D1_OD:
-                    codeLights = (Int16)0xC;  //0xCu    12
+                    codeLights = (Int16)0xA;  //0xAu    10
                     usbCamera.UseShadingCorrection = false;
                     break;
 
