@@ -204,9 +204,10 @@ namespace TruCheckUSB
                             else
                             {
                                 // GetFolderPath returns the path without a trailing separator, so
-                                // the proposed name joins directly onto the folder name. The
-                                // summary path below adds "\\" explicitly; this path does not.
+                                // one is added here to keep the proposed name from merging into
+                                // the folder name, as in the summary path below.
                                 appendPath = System.Environment.GetFolderPath(Environment.SpecialFolder.Personal);
+                                appendPath += "\\";
                             }
                             string messageBoxMessage = "";
                             string caption = "";
