@@ -209,7 +209,7 @@ namespace TruCheckUSB
                 {
                     if (Keyboard.IsKeyDown(Key.LeftShift) || Keyboard.IsKeyDown(Key.RightShift))
                     {
-                        if (e.Key == Key.A)
+                        if (e.Key == Key.A && assemblyInfo != null)
                         {
                             this.assembly.Text = Convert.ToString(assemblyInfo.m_Assy);
                             this.revision.Text = Convert.ToString(assemblyInfo.m_AssyRev);

@@ -866,6 +866,7 @@ namespace TruCheckUSB
                     String notice = String.Format("Missing File: \r\n\"{0}\"\r\nDo you want to continue?", localFileName);
                     if (MessageBox.Show(notice, "Missing File Notice", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                     {
+                        fileNames[i] = "";
                         continue;
                     }
                     else
@@ -1004,13 +1005,16 @@ namespace TruCheckUSB
                 this.remoteConfig = new RemoteConfiguration();
             }
 
-            if (idMetrics.m_hStrSN != null)
+            if (idMetrics != null && idMetrics.m_hStrSN != null)
                 this.remoteConfig.Serial = idMetrics.m_hStrSN;
-            if (idMetrics.m_hStrUniqueID != null)
+            if (idMetrics != null && idMetrics.m_hStrUniqueID != null)
                 this.remoteConfig.UniqueID = idMetrics.m_hStrUniqueID;
 
-            this.remoteConfig.Assembly = idMetrics.m_Assy;
-            this.remoteConfig.AssemblyRev = idMetrics.m_AssyRev;
+            if (idMetrics != null)
+            {
+                this.remoteConfig.Assembly = idMetrics.m_Assy;
+                this.remoteConfig.AssemblyRev = idMetrics.m_AssyRev;
+            }
             this.remoteSettings.laserSpotWidth = 6;
             this.remoteSettings.wavelength = 650;
 
