@@ -527,7 +527,7 @@ namespace TruCheckUSB
             {
                 return "D";
             }
-            else if(grade >= 0 && grade < 5)
+            else if((grade >= 0 && grade < 5) || grade == (int)'F')
             {
                 return "F";
             }
