@@ -68,7 +68,7 @@ namespace TruCheckUSB
         public void ReadXml(XmlReader reader)
         {
             //read XML and convert to datetime
-            DateTime tStamp = Convert.ToDateTime(reader.ReadString());
+            DateTime tStamp = Convert.ToDateTime(reader.ReadElementContentAsString());
             //store time
             timestamp = tStamp;
         }
