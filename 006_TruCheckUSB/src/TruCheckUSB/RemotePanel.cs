@@ -420,7 +420,7 @@ namespace TruCheckUSB
                                 System.IO.File.WriteAllBytes(workingDir + sFileName.Substring(sTempFileName.IndexOf(".dat") - 2,6), FileData);
 							}
 							else if (sTempFileName.Contains(".tos")) {
-                                System.IO.File.WriteAllBytes(workingDir.Replace("Settings\\","") + sFileName, FileData);
+                                System.IO.File.WriteAllBytes(workingDir.Replace("Settings\\","") + System.IO.Path.GetFileName(sFileName), FileData);
 							}
 
 							// go to the next record
@@ -823,7 +823,7 @@ namespace TruCheckUSB
 						((CameraPanel)this).AddToHwLog("Success.");
 
 					// due to string field that cant be null, we have to deal with serialization issues
-					if (c.MajorRev <= 2 && c.MinorRev <= 2 && c.Build <= 3) {
+					if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 2 || (c.MinorRev == 2 && c.Build <= 3)))) {
 						if (this is TruCheckUSB.CameraPanel)
 							((CameraPanel)this).AddToHwLog("Old settigns file detected. Converting.");
 
@@ -852,14 +852,14 @@ namespace TruCheckUSB
 
 						// try to make sense of version-to-version incompatibility
 						// note: fix for WN28
-						if (c.MajorRev <= 2 && c.MinorRev <= 3 && c.Build <= 5) {
+						if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 3 || (c.MinorRev == 3 && c.Build <= 5)))) {
 							remoteSettings.laserOffset = remoteSettings.cutoutOffset;
 							remoteSettings.cutoutWidth = -1;
 							remoteSettings.cutoutHeight = -1;
 							remoteSettings.cutoutOffset = -1;
 						}
 						// add wavelength on duo/tct
-						else if (c.MajorRev <= 2 && c.MinorRev <= 3 && c.Build <= 16) {
+						else if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 3 || (c.MinorRev == 3 && c.Build <= 16)))) {
 							remoteSettings.wavelength = -1;
 						}
 					}
