@@ -228,7 +228,8 @@ namespace TruCheckUSB
             if (scanLineArray != null)
             {
                 foreach (Line l in scanLineArray)
-                    l.Visibility = Visibility.Hidden;
+                    if (l != null)
+                        l.Visibility = Visibility.Hidden;
             }
         }
 
@@ -239,7 +240,8 @@ namespace TruCheckUSB
             if (scanLineArray != null)
             {
                 foreach (Line l in scanLineArray)
-                    l.Visibility = Visibility.Visible;
+                    if (l != null)
+                        l.Visibility = Visibility.Visible;
             }
         }
 
@@ -485,6 +487,9 @@ namespace TruCheckUSB
                 {
                     for (int i = 0; i < scanLineArray.Length; ++i)
                     {
+                        if (scanLineArray[i] == null)
+                            continue;
+
                         scanLineArray[i].RenderTransform = scanLineST;
                         scanLineArray[i].Y2 = scanLineArray[i].Y1 + currAreaSlope * (panelCanvas.Width / scaleX);
                         scanLineArray[i].X2 = panelCanvas.Width / scaleX;
