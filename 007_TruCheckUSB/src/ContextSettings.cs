@@ -366,7 +366,8 @@ namespace TruCheckUSB
 
 				// This is null in data saved before report settings existed, and Validate then
 				// rebuilds it from the print flags.
-				PDF_report_settings = (ReportSettings)info.GetValue("PDF_report_settings", typeof(ReportSettings));
+				try { PDF_report_settings = (ReportSettings)info.GetValue("PDF_report_settings", typeof(ReportSettings)); }
+				catch (SerializationException) { PDF_report_settings = null; }
 
 				printSrp = (bool)info.GetValue("printSrp", typeof(bool));
 				printGrid = (bool)info.GetValue("printGrid", typeof(bool));
