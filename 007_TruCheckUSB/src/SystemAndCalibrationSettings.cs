@@ -191,9 +191,10 @@ namespace TruCheckUSB
             index2 = assemblyName.IndexOf(".", index);
             build = Convert.ToInt16(assemblyName.Substring(index, index2 - index), nfo);
 
-            // Each part is checked on its own, not as one ordered version. So 1.5.0 fails the
-            // minorRev test and is not mapped to the old layout, while 2.2.3 is.
-            if (typeName.Equals("TruCheckUSB.SystemSettings") && majorRev <= 2 && minorRev <= 2 && build <= 3)
+            // The parts are compared as one ordered version, so any release up to and including
+            // 2.2.3 (such as 1.5.0 or 2.0.5) is mapped to the old layout.
+            if (typeName.Equals("TruCheckUSB.SystemSettings") &&
+                (majorRev < 2 || (majorRev == 2 && (minorRev < 2 || (minorRev == 2 && build <= 3)))))
             {
                 typeName = "TruCheckUSB.OldSystemSettings";
             }

@@ -27,7 +27,7 @@ namespace Tests.Settings
             var c = (CrossVersionDeserializationBinder)formatter.Binder;
             object savedObj = formatter.Deserialize(inStm);
             var remoteSettings = new SystemSettings();
-            if (c.MajorRev <= 2 && c.MinorRev <= 2 && c.Build <= 3)
+            if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 2 || (c.MinorRev == 2 && c.Build <= 3))))
                 remoteSettings.CopyFrom(savedObj as OldSystemSettings);
             else
             {
@@ -38,15 +38,17 @@ namespace Tests.Settings
             return remoteSettings;
         }
 
-        // Writes an OldSystemSettings the way a 2.2.3 release wrote its SystemSettings.
-        class AsRelease223 : SerializationBinder
+        // Writes an OldSystemSettings the way a release up to 2.2.3 wrote its SystemSettings.
+        class AsOldRelease : SerializationBinder
         {
+            private readonly string version;
+            public AsOldRelease(string version) { this.version = version; }
             public override void BindToName(Type t, out string assemblyName, out string typeName)
             {
                 assemblyName = null; typeName = null;
                 if (t.Assembly == typeof(OldSystemSettings).Assembly)
                 {
-                    assemblyName = "TruCheck, Version=2.2.3.0, Culture=neutral, PublicKeyToken=null";
+                    assemblyName = "TruCheck, Version=" + version + ", Culture=neutral, PublicKeyToken=null";
                     typeName = t == typeof(OldSystemSettings) ? "TruCheckUSB.SystemSettings" : t.FullName;
                 }
             }
@@ -100,8 +102,10 @@ namespace Tests.Settings
             Assert.Equal(4, r.uccMode);
         }
 
-        [Fact]
-        public void OldReleaseStreamIsReadAsOldSettingsAndCopied()
+        [Theory]
+        [InlineData("2.2.3.0")]
+        [InlineData("2.0.5.0")]
+        public void OldReleaseStreamIsReadAsOldSettingsAndCopied(string version)
         {
             var old = (OldSystemSettings)Activator.CreateInstance(typeof(OldSystemSettings), true);
             old.verifyQr = true;
@@ -110,7 +114,7 @@ namespace Tests.Settings
             old.reportPath = "old reports";
             old.lastSelectedLights = SelectedLighting.Dome;
 
-            var r = LoadLikeRemotePanel(Save(old, new AsRelease223()));
+            var r = LoadLikeRemotePanel(Save(old, new AsOldRelease(version)));
 
             Assert.Equal(Ctx.Context2D, r.activeContext);
             Assert.True(r.verifyQr);
