@@ -37,7 +37,6 @@ namespace TruCheckUSB
     {
         #region Field Constants
 
-        private const int MAX_CUTOUT_WIDTH = 5000;
         private const int MAX_CUTOUT_HEIGHT = 2500;
 
         #endregion
@@ -371,7 +370,7 @@ namespace TruCheckUSB
                     }
 
                     localFileName += fileNames[i];
-                    goodStatus &= activeRemote.mTruRmtFile(MAX_CUTOUT_WIDTH, localFileName, null);
+                    goodStatus &= activeRemote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_READ, localFileName, null);
 
 					if ((frmStatus != null) && (bShowProgress))
 					{
@@ -425,14 +424,14 @@ namespace TruCheckUSB
                     if (!fileNames[i].Equals(""))
                     {
                         localFileName = workingDir + fileNames[i];
-                        goodStatus = activeRemote.mTruRmtFile(MAX_CUTOUT_WIDTH + 2, localFileName, null);
+                        goodStatus = activeRemote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_DELETE, localFileName, null);
 
                         if ((frmStatus != null) && (bShowProgress))
                         {
                             frmStatus.PerformStep();
                         }
 
-                        goodStatus = activeRemote.mTruRmtFile(MAX_CUTOUT_WIDTH + 1, localFileName, null);
+                        goodStatus = activeRemote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_WRITE, localFileName, null);
 
                         if ((frmStatus != null) && (bShowProgress))
                         {

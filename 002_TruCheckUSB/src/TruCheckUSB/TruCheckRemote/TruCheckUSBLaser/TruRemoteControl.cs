@@ -259,7 +259,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
       }
 
       /// <summary>
-      /// The EEPROM write goes before file command 5003. The results of both calls are ignored.
+      /// The EEPROM write goes before the FILE_FORMAT file command. The results of both calls are ignored.
       /// </summary>
       public void FormatFileSytem()
       {
@@ -269,7 +269,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                     password[index] = (byte)(index + 32);
             }
             this.mEEPROM_Wrt(1, 0x1000, password, null);
-            this.mTruRmtFile(5003, null, null);
+            this.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_FORMAT, null, null);
       }
 
       [return: MarshalAs(UnmanagedType.U1)]
@@ -282,7 +282,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e2, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_BOT, hOpt);
             if (null == hCmd)
             {
                   break;
@@ -302,7 +302,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e3, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_EOT, hOpt);
             if (null == hCmd)
             {
                   break;
@@ -322,7 +322,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e4, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_BOS, hOpt);
             if (null == hCmd)
             {
                   break;
@@ -348,7 +348,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e5, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_EOS, hOpt);
             if (null == hCmd)
             {
                   break;
@@ -368,7 +368,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e1, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_HOME, hOpt);
             if (null == hCmd)
             {
                   break;
@@ -388,7 +388,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0x7e6, hOpt);
+            hCmd = this.mInitCDB((short)MOTOR_CTL.MOV_NEG_LMT, hOpt);
             if (null == hCmd)
             {
               break;
@@ -408,7 +408,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(0, hOpt);
+            hCmd = this.mInitCDB((short)TRU_REMOTE_CMDS.ABORT, hOpt);
             if (null == hCmd)
             {
               break;
@@ -432,7 +432,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             var flag = false;
           while (retryCnt > 0)
           {
-            hCmd = this.mInitCDB(6, hOpt);
+            hCmd = this.mInitCDB((short)TRU_REMOTE_CMDS.SYMBOL_SCAN, hOpt);
             if (null == hCmd)
             {
               break;
@@ -462,7 +462,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                 var retryCnt = (short) 1;
                 while (retryCnt > 0)
                 {
-                    var data = this.mInitCDB(0x7d5, hOpt);
+                    var data = this.mInitCDB((short)MOTOR_CTL.DEF_SCAN_BEG, hOpt);
                     if (null == data)
                     {
                         break;
@@ -484,7 +484,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                 var retryCnt = (short) 1;
                 while (retryCnt > 0)
                 {
-                    var data = this.mInitCDB(0x7d6, hOpt);
+                    var data = this.mInitCDB((short)MOTOR_CTL.DEF_SCAN_END, hOpt);
                     if (null == data)
                     {
                         break;
@@ -502,7 +502,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
       {
         if (this.mRequestDeltaSOSArray(null))
         {
-          this.WaitForOpCodeAck(0x3f0);
+          this.WaitForOpCodeAck((short)TRU_REMOTE_REQ.REQUEST_SOS_DELTA);
         }
         return false;
       }
@@ -575,7 +575,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         MotorMetrics mtrCfg = null;
         if (this.mRequestMotionMetrics(null))
         {
-          this.WaitForOpCodeAck(0x3e9);
+          this.WaitForOpCodeAck((short)TRU_REMOTE_REQ.REQUEST_MOTION_METRICS);
         }
         if (null == mtrCfg)
         {
@@ -592,7 +592,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         ConfigMetrics identCfg = null;
         if (this.mRequestIdMetrics(null))
         {
-          this.WaitForOpCodeAck(0x3ea);
+          this.WaitForOpCodeAck((short)TRU_REMOTE_REQ.REQUEST_ID);
         }
         if (null == identCfg)
         {
@@ -626,7 +626,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
       {
         if (this.mRequestConfigMetrics(null))
         {
-          this.WaitForOpCodeAck(0x3e8);
+          this.WaitForOpCodeAck((short)TRU_REMOTE_REQ.REQUEST_CONFIG_METRICS);
         }
           RemoteConfiguration rConfig1;
           RemoteConfiguration retVal;
@@ -1022,8 +1022,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
           {
             this.cdbSyncEvent.Set();
           }
-          // Begin-scan (opcode 6) replays the debug stream in place of live EP2 data.
-          if (6 == currentCDB.m_OpCode)
+          // Begin-scan (SYMBOL_SCAN) replays the debug stream in place of live EP2 data.
+          if ((short)TRU_REMOTE_CMDS.SYMBOL_SCAN == currentCDB.m_OpCode)
           {
             this.mEmulateEP2Rcpt();
           }
@@ -1046,7 +1046,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             bool flag = false;
         while (retryCnt > 0)
         {
-          data = this.mInitCDB(0x3e8, hOpt);
+          data = this.mInitCDB((short)TRU_REMOTE_REQ.REQUEST_CONFIG_METRICS, hOpt);
           if (null == data)
           {
             break;
@@ -1069,7 +1069,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         bool flag = false;
         while (retryCnt > 0)
         {
-          data = this.mInitCDB(0x3e9, hOpt);
+          data = this.mInitCDB((short)TRU_REMOTE_REQ.REQUEST_MOTION_METRICS, hOpt);
           if (null == data)
           {
             break;
@@ -1090,7 +1090,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         bool flag =   false;
         while (retryCnt > 0)
         {
-          data = this.mInitCDB(0x3ea, hOpt);
+          data = this.mInitCDB((short)TRU_REMOTE_REQ.REQUEST_ID, hOpt);
           if (null == data)
           {
             break;
@@ -1111,7 +1111,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         bool flag =  false;
         while (retryCnt > 0)
         {
-          data = this.mInitCDB(0x3eb, hOpt);
+          data = this.mInitCDB((short)TRU_REMOTE_REQ.REQUEST_CUR_POS, hOpt);
           if (null == data)
           {
             break;
@@ -1131,7 +1131,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             bool flag = false;
         while (retryCnt > 0)
         {
-          var data = this.mInitCDB(0x3f0, hOpt);
+          var data = this.mInitCDB((short)TRU_REMOTE_REQ.REQUEST_SOS_DELTA, hOpt);
           if (null == data)
           {
             break;
@@ -1188,7 +1188,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         bool flag = false;
         while (0 < retryCnt)
         {
-          data = this.mInitCDB(0xfa4, hOpt);
+          data = this.mInitCDB((short)TRUL_EEPROM_OPTS.EEPROM_SERIALIZE, hOpt);
           if (null == data)
           {
             break;
