@@ -105,7 +105,7 @@ namespace Tests.Laser
         {
             TruRemoteControl remote = Remote();
             Assert.True(remote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_WRITE, File("a.dat", Bytes(10, 1)), null));
-            remote.FormatFileSytem();
+            remote.FormatFileSystem();
             Assert.False(Read(remote, "a.dat"));
         }
 

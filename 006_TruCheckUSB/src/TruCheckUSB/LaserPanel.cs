@@ -975,7 +975,7 @@ namespace TruCheckUSB
 
             if (this.formatFileSystem)
             {
-                this.activeRemote.FormatFileSytem();
+                this.activeRemote.FormatFileSystem();
                 this.formatFileSystem = false;
             }
             else if ((this.isUnitConnected) && (foundSettings == false) && (GetLocalOverrideFlag() == false) && (GetConfigOverrideFlag() == false))

@@ -851,7 +851,7 @@ namespace TruCheckUSB
 						remoteSettings.CopyFrom(settings);
 
 						// try to make sense of version-to-version incompatibility
-						// note: fix for WN28
+						// settings up to 2.3.5 kept the laser offset in cutoutOffset
 						if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 3 || (c.MinorRev == 3 && c.Build <= 5)))) {
 							remoteSettings.laserOffset = remoteSettings.cutoutOffset;
 							remoteSettings.cutoutWidth = -1;

@@ -261,7 +261,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
       /// <summary>
       /// The EEPROM write goes before the FILE_FORMAT file command. The results of both calls are ignored.
       /// </summary>
-      public void FormatFileSytem()
+      public void FormatFileSystem()
       {
             byte[] password = new byte[32];
             for (var index = 0; index < 32; index++)
