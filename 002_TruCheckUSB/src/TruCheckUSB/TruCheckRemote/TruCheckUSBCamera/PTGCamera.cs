@@ -14,20 +14,20 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 		private CameraInfo camInfo;
 		private TriggerMode trigMode;
 		private ManagedImage camImg;
-		private ManagedCamera melremexCam;
+		private ManagedCamera camera;
 		public PTGCamera()
 		{
-			bool flag = false;
+			bool initialized = false;
 			try
 			{
 				InitClass();
 				cameraType = PTGCameraType.None;
 				isCameraOpen = false;
-				flag = true;
+				initialized = true;
 			}
 			finally
 			{
-				if (!flag)
+				if (!initialized)
 				{
 					base.Dispose(true);
 				}
@@ -38,13 +38,13 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 		{
 			if (isCameraOpen)
 			{
-				melremexCam.StopCapture();
+				camera.StopCapture();
 				if (triggerPresent)
 				{
 					trigMode.onOff = false;
-					melremexCam.SetTriggerMode(trigMode);
+					camera.SetTriggerMode(trigMode);
 				}
-				melremexCam.Disconnect();
+				camera.Disconnect();
 				isCameraOpen = false;
 			}
 		}
@@ -57,7 +57,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 		public override unsafe int InitCamera(int camHandle)
 		{
 			int result = -1;
-			melremexCam = new ManagedCamera();
+			camera = new ManagedCamera();
 			camImg = new ManagedImage();
 			try
 			{
@@ -65,8 +65,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 				triggerPresent = false;
 				if (busMgr.GetNumOfCameras() >= 1)
 				{
-					melremexCam.Connect(busMgr.GetCameraFromIndex(0));
-					camInfo = melremexCam.GetCameraInfo();
+					camera.Connect(busMgr.GetCameraFromIndex(0));
+					camInfo = camera.GetCameraInfo();
 					isCameraOpen = true;
 					CameraProperty cameraProperty = new CameraProperty();
 					cameraProperty.type = PropertyType.Gain;
@@ -75,12 +75,11 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 					cameraProperty.absControl = true;
 					cameraProperty.autoManualMode = false;
 					cameraProperty.absValue = 1f;
-					melremexCam.SetProperty(cameraProperty);
-					bool flag = IsSoftwareTriggerSupported(melremexCam);
-					this.triggerPresent = flag;
-					if (flag)
+					camera.SetProperty(cameraProperty);
+					this.triggerPresent = IsSoftwareTriggerSupported(camera);
+					if (this.triggerPresent)
 					{
-						TriggerMode triggerMode = melremexCam.GetTriggerMode();
+						TriggerMode triggerMode = camera.GetTriggerMode();
 						// trigMode and triggerMode hold the same value read from the camera, so
 						// onOff set on the local also reaches trigMode before it is written back.
 						trigMode = triggerMode;
@@ -88,32 +87,32 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 						trigMode.mode = 0u;
 						trigMode.source = 7u;
 						trigMode.parameter = 0u;
-						melremexCam.SetTriggerMode(trigMode);
+						camera.SetTriggerMode(trigMode);
 					}
-					FC2Config configuration = melremexCam.GetConfiguration();
+					FC2Config configuration = camera.GetConfiguration();
 					configuration.grabMode = GrabMode.DropFrames;
 					configuration.grabTimeout = 1000;
-					melremexCam.SetConfiguration(configuration);
+					camera.SetConfiguration(configuration);
 					// Only models whose name contains "Chameleon" get a fixed video mode here.
 					// Models whose name contains "Flea" or "Chameleon" get StartCapture here; other
 					// models reach RetrieveBuffer without a StartCapture in this method.
 					if (camInfo.modelName.Contains("Flea"))
 					{
 						cameraType = PTGCameraType.Firewire;
-						melremexCam.StartCapture();
+						camera.StartCapture();
 					}
 					else if (camInfo.modelName.Contains("Chameleon"))
 					{
 						cameraType = PTGCameraType.USB;
-						melremexCam.SetVideoModeAndFrameRate(VideoMode.VideoMode1280x960Y8, FrameRate.FrameRate7_5);
-						melremexCam.StartCapture();
+						camera.SetVideoModeAndFrameRate(VideoMode.VideoMode1280x960Y8, FrameRate.FrameRate7_5);
+						camera.StartCapture();
 					}
 					if (triggerPresent)
 					{
-						PollForTriggerReady(melremexCam);
-						FireSoftwareTrigger(melremexCam);
+						PollForTriggerReady(camera);
+						FireSoftwareTrigger(camera);
 					}
-					melremexCam.RetrieveBuffer(camImg);
+					camera.RetrieveBuffer(camImg);
 				}
 			}
 			catch (Exception ex)
@@ -162,8 +161,8 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 				cameraProperty.absControl = true;
 				cameraProperty.autoManualMode = false;
 				cameraProperty.absValue = (float)timeInMs;
-				melremexCam.SetProperty(cameraProperty);
-				CameraProperty property = melremexCam.GetProperty(PropertyType.Shutter);
+				camera.SetProperty(cameraProperty);
+				CameraProperty property = camera.GetProperty(PropertyType.Shutter);
 				result = 0;
 				*newTimeInMs = property.absValue;
 			}
@@ -172,23 +171,23 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 
 		public override unsafe int CaptureImage(int wait)
 		{
-			int num = -1;
+			int result = -1;
 			if (isCameraOpen)
 			{
 				// Up to 10 attempts. A success sets the counter to -1 so it can be told apart from
 				// running out of attempts, which leaves it at 0.
-				int num2 = 10;
-				while (num2 > 0)
+				int attemptsLeft = 10;
+				while (attemptsLeft > 0)
 				{
 					try
 					{
 						if (triggerPresent)
 						{
-							PollForTriggerReady(melremexCam);
-							FireSoftwareTrigger(melremexCam);
+							PollForTriggerReady(camera);
+							FireSoftwareTrigger(camera);
 						}
-						melremexCam.RetrieveBuffer(camImg);
-						num2 = -1;
+						camera.RetrieveBuffer(camImg);
+						attemptsLeft = -1;
 					}
 					catch (Exception ex)
 					{
@@ -197,10 +196,10 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 						{
 							disposable.Dispose();
 						}
-						num2--;
+						attemptsLeft--;
 					}
 				}
-				if (num2 == 0)
+				if (attemptsLeft == 0)
 				{
 					throw new Exception("Image Capture failed. There appears to be a USB bandwidth issue on you system. Please disconnect any non-essential USB devices and try again.");
 				}
@@ -208,9 +207,9 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 				// the image data at a different address.
 				imgBuffer = (byte*)((void*)camImg.data);
 				ProcessImage();
-				num = 0;
+				result = 0;
 			}
-			return num;
+			return result;
 		}
 
 		public override int SetBrightness(int brightness)
@@ -235,14 +234,14 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 
 		public override string ReadSerialNumber()
 		{
-			string text = "N/A";
+			string serial = "N/A";
 			if (isCameraOpen)
 			{
-				text = Convert.ToString(camInfo.serialNumber);
+				serial = Convert.ToString(camInfo.serialNumber);
 				// Pads the serial to 10 digits, so 12345 becomes "0000012345".
-				text = text.PadLeft(10, '0');
+				serial = serial.PadLeft(10, '0');
 			}
-			return text;
+			return serial;
 		}
 
 		/// <summary>
