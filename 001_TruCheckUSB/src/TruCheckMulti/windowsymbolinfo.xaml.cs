@@ -72,8 +72,8 @@ namespace TruCheckMulti {
             menuItem1.IsChecked = true;
             menuItem2.IsChecked = true;
             // Keeps the mask in step with the two items checked above: 0x01 | 0x02 = 0x03.
-            showGrid |= 0x1;
-            showGrid |= 0x2;
+            showGrid |= ScaledImage.ShowLW0Grid;
+            showGrid |= ScaledImage.ShowLW1Grid;
 
             UpdateFormBasedOnSettings();
 
@@ -542,23 +542,23 @@ namespace TruCheckMulti {
 
             if (menuItem1.IsChecked)
             {
-                showGrid |= 0x01;
+                showGrid |= ScaledImage.ShowLW0Grid;
             }
             if (menuItem2.IsChecked)
             {
-                showGrid |= 0x02;
+                showGrid |= ScaledImage.ShowLW1Grid;
             }
             if (menuItem3.IsChecked)
             {
-                showGrid |= 0x04;
+                showGrid |= ScaledImage.ShowLW2Grid;
             }
             if (menuItem4.IsChecked)
             {
-                showGrid |= 0x08;
+                showGrid |= ScaledImage.ShowErrorGridFull;
             }
             if (menuItem5.IsChecked)
             {
-                showGrid |= 0x10;
+                showGrid |= ScaledImage.ShowErrorGridAssisted;
             }
             // The mask is stored on the control before the grids are redrawn at the saved offsets,
             // because the redraw reads it from there.
