@@ -196,7 +196,7 @@ namespace TruCheckUSB
             try
             {
                 // Int16 accepts -32768 to 32767, so 40000 is rejected here.
-                control.SetWavelength((Int16)Convert.ToInt16(wavelength.Text));
+                control.SetWavelength(Convert.ToInt16(wavelength.Text));
             }
             catch (Exception)
             {
@@ -205,7 +205,7 @@ namespace TruCheckUSB
             }
             try
             {
-                control.SetFocusCenter((Int16)Convert.ToInt16(focusRowA.Text), (Int16)Convert.ToInt16(focusColumnB.Text));
+                control.SetFocusCenter(Convert.ToInt16(focusRowA.Text), Convert.ToInt16(focusColumnB.Text));
             }
             catch (Exception )
             {

@@ -454,9 +454,9 @@ namespace TruCheckUSB
                     label.MaxHeight = 150;
                     // These exact titles switch the cells of the following tables to read-only
                     // TextBoxes.
-                    if (h1.Text.ToString() == "Data" || h1.Text.ToString() == "ASCII Values" ||
-                        h1.Text.ToString() == "Modulation Values" || h1.Text.ToString() == "Data Matrix Codewords" ||
-                        h1.Text.ToString() == "Aztec Codewords" || h1.Text.ToString() == "QR Codewords")
+                    if (h1.Text == "Data" || h1.Text == "ASCII Values" ||
+                        h1.Text == "Modulation Values" || h1.Text == "Data Matrix Codewords" ||
+                        h1.Text == "Aztec Codewords" || h1.Text == "QR Codewords")
                     {
                         useTextBox = true;
                     }

@@ -28,7 +28,7 @@ namespace TruCheckUSB
 					Names = rkh.GetValueNames();
 					for (int i = 0; i < Names.Length; i++)
 					{
-						valueName = (String)Names.GetValue(i);
+						valueName = Names[i];
 						if (valueName.Equals(key))
 						{
 							// This cast throws if the matching value is stored as a non-string
@@ -78,7 +78,7 @@ namespace TruCheckUSB
 				Names = rkh.GetValueNames();
 				for (int i = 0; i < Names.Length; i++)
 				{
-					valueName = (String)Names.GetValue(i);
+					valueName = Names[i];
 					if (valueName.Equals("RootDir"))
 					{
 						RegistryValue = (String)rkh.GetValue(valueName);

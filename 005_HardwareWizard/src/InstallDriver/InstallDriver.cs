@@ -56,7 +56,7 @@ namespace InstallDriver
 				process.StartInfo.Arguments = "i";
 				if (this.Context.Parameters.ContainsKey("PreInstallDriver"))
 				{
-					if (((String)this.Context.Parameters["PreInstallDriver"]).ToLower().Equals("true"))
+					if (this.Context.Parameters["PreInstallDriver"].ToLower().Equals("true"))
 					{
 						process.StartInfo.Arguments = "p";
 					}

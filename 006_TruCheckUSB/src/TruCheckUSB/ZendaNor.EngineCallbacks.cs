@@ -265,7 +265,7 @@ namespace TruCheckUSB {
                 // When the left column reaches 100 units above the page bottom, output moves to
                 // the right column. When the right column fills, the loop stops and the rest goes
                 // to the next page.
-                if (!isPageTwo && y > (int)(e.PageBounds.Height - 100))
+                if (!isPageTwo && y > e.PageBounds.Height - 100)
                 {
                     isPageTwo = true;
                     y = topMargin;
@@ -293,7 +293,7 @@ namespace TruCheckUSB {
                     // The 225 added here is a trial only. It is removed again in the else branch,
                     // so y is unchanged when the image fits.
                     y = y + 225;
-                    if (!isPageTwo && y > (int)(e.PageBounds.Height - 100))
+                    if (!isPageTwo && y > e.PageBounds.Height - 100)
                     {
                         y = topMargin;
                         isPageTwo = true;
@@ -302,7 +302,7 @@ namespace TruCheckUSB {
                     {
                         if (isPageTwo)
                         {
-                            if (y > (int)(e.PageBounds.Height - 100))
+                            if (y > e.PageBounds.Height - 100)
                             {
                                 // isPageTwo is a local variable, so this reset has no effect
                                 // outside the method. The next page starts again from the left
@@ -338,7 +338,7 @@ namespace TruCheckUSB {
                 // A second 235-unit block is checked in the same way. If it would pass the bottom
                 // of the right column, one more page is requested.
                 y = y + 234.99998f;
-                if (!isPageTwo && y > (int)(e.PageBounds.Height - 100))
+                if (!isPageTwo && y > e.PageBounds.Height - 100)
                 {
                     y = topMargin;
                     isPageTwo = true;
@@ -347,7 +347,7 @@ namespace TruCheckUSB {
                 {
                     if (isPageTwo)
                     {
-                        if (y > (int)(e.PageBounds.Height - 100))
+                        if (y > e.PageBounds.Height - 100)
                         {
                             isPageTwo = false;
                             e.HasMorePages = true;
