@@ -492,7 +492,7 @@ namespace TruCheckUSB {
             if (okpass) {
                 // Reloaded before the dialog, so it starts from the control's current settings.
                 currentSystemSettings = zendaNor.GetSystemSettings();
-                bool is3 = (zendaNor.ActiveRemoteType == RemoteType.TP_BASIC
+                bool isDpmCamera = (zendaNor.ActiveRemoteType == RemoteType.TP_BASIC
                          || zendaNor.ActiveRemoteType == RemoteType.TP_3UV
                          || zendaNor.ActiveRemoteType == RemoteType.IS_322
                          || zendaNor.ActiveRemoteType == RemoteType.IS_1_10
@@ -500,24 +500,24 @@ namespace TruCheckUSB {
                          || zendaNor.ActiveRemoteType == RemoteType.IS_3_10
                          || zendaNor.ActiveRemoteType == RemoteType.TP_3_367
                          || zendaNor.ActiveRemoteType == RemoteType.TP_3RED_335);
-                DpmSettings ls = new DpmSettings(zendaNor.selectedCycleLights, is3, zendaNor.cycleLightsOptions, currentSystemSettings);
-                Nullable<bool> Result = ls.ShowDialog();
+                DpmSettings dpmDialog = new DpmSettings(zendaNor.selectedCycleLights, isDpmCamera, zendaNor.cycleLightsOptions, currentSystemSettings);
+                Nullable<bool> Result = dpmDialog.ShowDialog();
 
                 if (Result == true) {
                     zendaNor.cycleLights = false;
-                    int cyclecheck = 0;
-                    int typechk;
+                    int selectedCount = 0;
+                    int lightSlot;
                     // selectedCycleLights holds 1 for each light chosen in the dialog; any other
                     // value counts as unselected.
-                    for (typechk = 0; typechk < zendaNor.selectedCycleLights.Length; typechk++) {
-                        if (zendaNor.selectedCycleLights[typechk] == 1)
-                            cyclecheck++;
+                    for (lightSlot = 0; lightSlot < zendaNor.selectedCycleLights.Length; lightSlot++) {
+                        if (zendaNor.selectedCycleLights[lightSlot] == 1)
+                            selectedCount++;
                     }
                     // An empty selection falls back to slot 0, so at least one light stays
                     // selected. More than one selected light turns on cycling.
-                    if (cyclecheck == 0)
+                    if (selectedCount == 0)
                         zendaNor.selectedCycleLights[0] = 1;
-                    if (cyclecheck > 1)
+                    if (selectedCount > 1)
                         zendaNor.cycleLights = true;
                     else
                         zendaNor.cycleLights = false;
@@ -526,25 +526,25 @@ namespace TruCheckUSB {
                     if (zendaNor.cycleLightsOptions[0] == 1)
                         zendaNor.cycleLights = false;
 
-                    cyclecheck = 0;
-                    // This second pass stops at the first selected slot, so typechk holds that
+                    selectedCount = 0;
+                    // This second pass stops at the first selected slot, so lightSlot holds that
                     // slot's index; the count only serves as a found flag.
-                    for (typechk = 0; typechk < zendaNor.selectedCycleLights.Length; typechk++) {
-                        if (zendaNor.selectedCycleLights[typechk] == 1) {
-                            cyclecheck++;
+                    for (lightSlot = 0; lightSlot < zendaNor.selectedCycleLights.Length; lightSlot++) {
+                        if (zendaNor.selectedCycleLights[lightSlot] == 1) {
+                            selectedCount++;
                             break;
                         }
                     }
 
-                    if (cyclecheck > 0) {
+                    if (selectedCount > 0) {
                         // Maps the first selected slot to a SelectedLighting value. Slots 0 and 1
                         // (45Q) give 0, slots 17 and 18 give 9, slots below 9 drop by one (5 gives
                         // 4), and the rest drop by eight (12 gives 4).
-                        if (typechk <= 1) typechk = 0;
-                        else if (typechk == 17 || typechk == 18) typechk = 9;
-                        else if (typechk < 9) typechk--;
-                        else typechk -= 8;
-                        zendaNor.SetLighting((SelectedLighting)typechk);
+                        if (lightSlot <= 1) lightSlot = 0;
+                        else if (lightSlot == 17 || lightSlot == 18) lightSlot = 9;
+                        else if (lightSlot < 9) lightSlot--;
+                        else lightSlot -= 8;
+                        zendaNor.SetLighting((SelectedLighting)lightSlot);
 
                         // The applied lighting is read back and pushed again, so
                         // currentSystemSettings and the form match what the control now holds.
@@ -1974,8 +1974,8 @@ namespace TruCheckUSB {
         }
 
         private void FirstTimeSetup() {
-            bool gs1 = false;
-            bool gdline = false;
+            bool uidApplication = false;
+            bool autoPrint = false;
             // The registry value "0" marks setup as done, and an absent value reads as "-1" and
             // runs it. "0" is written only after the chosen settings have been applied.
             if (RegistryAccess.GetStringRegistryValue("FirstTime", "-1").Equals("0"))
@@ -1983,15 +1983,15 @@ namespace TruCheckUSB {
             string detectstring = "Setup has detected that this is the first time you're running\nthe application please select ";
             detectstring += "application options. These\noptions can be changed later from the 'Settings' menu";
             MessageBox.Show(detectstring, "Setup");
-            FirstTimeSetup firstTimesetup = new FirstTimeSetup(ref gs1, ref gdline);
+            FirstTimeSetup firstTimesetup = new FirstTimeSetup(ref uidApplication, ref autoPrint);
             firstTimesetup.Owner = this;
             firstTimesetup.Icon = this.Icon;
             firstTimesetup.ShowDialog();
-            gs1 = firstTimesetup.uid;
-            gdline = firstTimesetup.autoPrint;
+            uidApplication = firstTimesetup.uid;
+            autoPrint = firstTimesetup.autoPrint;
             // The two presets differ only in AS9132 printing and in the MIL-130 format check and
-            // grade, which the gs1 choice turns on.
-            if (gs1) {
+            // grade, which the uidApplication choice turns on.
+            if (uidApplication) {
                 currentSystemSettings.verifyDmx = true;
                 currentSystemSettings.verifyQr = false;
                 currentSystemSettings.verifyAztec = false;
@@ -2004,7 +2004,7 @@ namespace TruCheckUSB {
                 currentSystemSettings.printCws = false;
                 currentSystemSettings.printCwsYield = true;
                 currentSystemSettings.printTrad = false;
-                currentSystemSettings.enableAutoPrint = gdline;
+                currentSystemSettings.enableAutoPrint = autoPrint;
                 currentSystemSettings.enableAutoSummaryPrint = false;
                 currentSystemSettings.printSec = true;
                 currentSystemSettings.printBars = false;
@@ -2027,7 +2027,7 @@ namespace TruCheckUSB {
                 currentSystemSettings.printCws = false;
                 currentSystemSettings.printCwsYield = true;
                 currentSystemSettings.printTrad = false;
-                currentSystemSettings.enableAutoPrint = gdline;
+                currentSystemSettings.enableAutoPrint = autoPrint;
                 currentSystemSettings.enableAutoSummaryPrint = false;
                 currentSystemSettings.printSec = true;
                 currentSystemSettings.printBars = false;

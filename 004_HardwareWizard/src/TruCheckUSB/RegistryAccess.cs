@@ -10,22 +10,22 @@ namespace TruCheckUSB
 		{
 			String[] Names;
 			String valueName;
-			RegistryKey rkh = null;
-			RegistryKey rkw = null;
+			RegistryKey registryKey = null;
+			RegistryKey companyKey = null;
 			String RegistryValue = null;
 			RegistryValue = defaultValue;
 			// This throws when HKCU has no Software key, because the result is used without a null
 			// check.
-			rkh = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(SOFTWARE_KEY, false);
-			rkw = rkh.OpenSubKey(COMPANY_NAME, false);
+			registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(SOFTWARE_KEY, false);
+			companyKey = registryKey.OpenSubKey(COMPANY_NAME, false);
 			
-			if (rkw != null)
+			if (companyKey != null)
 			{
 				// Opened writable although this method only reads.
-				rkh = rkw.OpenSubKey(APPLICATION_NAME, true);
-				if (rkh != null)
+				registryKey = companyKey.OpenSubKey(APPLICATION_NAME, true);
+				if (registryKey != null)
 				{
-					Names = rkh.GetValueNames();
+					Names = registryKey.GetValueNames();
 					for (int i = 0; i < Names.Length; i++)
 					{
 						valueName = Names[i];
@@ -33,7 +33,7 @@ namespace TruCheckUSB
 						{
 							// This cast throws if the matching value is stored as a non-string
 							// registry type.
-							RegistryValue = (String)rkh.GetValue(valueName);
+							RegistryValue = (String)registryKey.GetValue(valueName);
 							return RegistryValue;
 						}
 					}
@@ -44,44 +44,44 @@ namespace TruCheckUSB
 
 		public static void SetStringRegistryValue(String key, String stringValue)
 		{
-			RegistryKey rkh = null, rkw = null;
-			RegistryKey rkodbc = null;
+			RegistryKey softwareKey = null, companyKey = null;
+			RegistryKey appKey = null;
 
 
-			rkh = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(SOFTWARE_KEY, true);
+			softwareKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(SOFTWARE_KEY, true);
 			// CreateSubKey opens the key if it already exists, so repeated saves reuse the same
 			// company and application keys.
-			rkw = rkh.CreateSubKey(COMPANY_NAME);
+			companyKey = softwareKey.CreateSubKey(COMPANY_NAME);
 
-			if (rkw != null)
+			if (companyKey != null)
 			{
-				rkodbc = rkw.CreateSubKey(APPLICATION_NAME);
-				if (rkodbc != null)
+				appKey = companyKey.CreateSubKey(APPLICATION_NAME);
+				if (appKey != null)
 				{
-					rkodbc.SetValue(key, stringValue);
+					appKey.SetValue(key, stringValue);
 				}
 			}
 		}
 
 		public static String GetLibraryPath(String defaultValue)
 		{
-			RegistryKey rkh = null;
+			RegistryKey libraryKey = null;
 			String[] Names;
 			String valueName;
 			String RegistryValue = null;
 
-			// Opening HKLM for writing needs administrator rights, and a refused open throws
-			// instead of returning null.
-			rkh = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", false);
-			if (rkh != null)
+			// Opened read-only: opening HKLM for writing needs administrator rights, and a refused
+			// open throws instead of returning null.
+			libraryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", false);
+			if (libraryKey != null)
 			{
-				Names = rkh.GetValueNames();
+				Names = libraryKey.GetValueNames();
 				for (int i = 0; i < Names.Length; i++)
 				{
 					valueName = Names[i];
 					if (valueName.Equals("RootDir"))
 					{
-						RegistryValue = (String)rkh.GetValue(valueName);
+						RegistryValue = (String)libraryKey.GetValue(valueName);
 						return RegistryValue;
 					}
 				}
@@ -93,12 +93,12 @@ namespace TruCheckUSB
 		
 		public static void SetLibraryPath(String stringValue)
 		{
-			RegistryKey rkodbc = null;
+			RegistryKey libraryKey = null;
 
-			rkodbc = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", true);
-			if (rkodbc != null)
+			libraryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\Universal Library", true);
+			if (libraryKey != null)
 			{
-				rkodbc.SetValue("RootDir", stringValue);
+				libraryKey.SetValue("RootDir", stringValue);
 			}
 		}
 
