@@ -17,7 +17,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
         /// data bytes.
         /// </summary>
         private delegate void DataReceivedHandler(byte[] dataPacket);
-        private DataReceivedHandler fl;
+        private DataReceivedHandler dataReceived;
         private event DataReceivedHandler DataReceived 
         {
             // Synchronized on the instance, so concurrent subscribe and unsubscribe calls cannot
@@ -25,24 +25,24 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             add
             {
-                fl = (DataReceivedHandler)Delegate.Combine(fl, value);
+                dataReceived = (DataReceivedHandler)Delegate.Combine(dataReceived, value);
             }
             [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
             remove
             {
-                fl = (DataReceivedHandler)Delegate.Remove(fl, value);
+                dataReceived = (DataReceivedHandler)Delegate.Remove(dataReceived, value);
             }
         }
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_DataReceived(byte[] value0)
+        protected void raise_DataReceived(byte[] dataPacket)
         {
             // Copies the field first so a handler removed on another thread between the null test
             // and the call does not cause a null invocation.
-            DataReceivedHandler a;
-            a = this.fl;
-            if ((a!= null))
+            DataReceivedHandler handler;
+            handler = this.dataReceived;
+            if ((handler!= null))
             {
-                a(value0);
+                handler(dataPacket);
             }
 
         }

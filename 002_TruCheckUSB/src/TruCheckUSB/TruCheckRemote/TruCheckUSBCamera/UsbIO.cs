@@ -56,22 +56,22 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
 		public virtual void ReadFilesFromMemory(string workingDir, string[] files, long approxSize)
 		{
 		}
-        protected void raise_TriggerEvent(object value0, EventArgs value1)
+        protected void raise_TriggerEvent(object sender, EventArgs e)
         {
             // The handler is copied to a local first so an unsubscribe on another thread between
             // the check and the call cannot cause a null invoke.
             EventHandler triggerEvent = this.TriggerEvent;
             if (triggerEvent != null)
             {
-                triggerEvent(value0, value1);
+                triggerEvent(sender, e);
             }
         }
-        protected void raise_DeviceEvent(DeviceMessage value0)
+        protected void raise_DeviceEvent(DeviceMessage message)
         {
             DeviceEventHandler deviceEvent = this.DeviceEvent;
             if (deviceEvent != null)
             {
-                deviceEvent(value0);
+                deviceEvent(message);
             }
         }
         public UsbIO()

@@ -54,52 +54,52 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
       public  event NotificationEventHandler NotificationEvent;
 
       [SpecialName]
-      protected static  void raise_PlugNPlay(object value0, DeviceMessage value1)
+      protected static  void raise_PlugNPlay(object device, DeviceMessage eventType)
       {
         PlugNPlayHandler handler = TruCheckUSB.TruCheckRemote.TruCheckUSBLaser.TruRemoteControl.PlugNPlay;
         if (null != handler)
         {
-          handler(value0, value1);
+          handler(device, eventType);
         }
       }
 
       [SpecialName]
-      protected  void raise_TriggerEvent(object value0, EventArgs value1)
+      protected  void raise_TriggerEvent(object sender, EventArgs e)
       {
         EventHandler handler = this.TriggerEvent;
         if (null != handler)
         {
-          handler(value0, value1);
+          handler(sender, e);
         }
       }
 
       [SpecialName]
-      protected  void raise_ScanDataEvent(ushort[] value0, int value1, byte value2)
+      protected  void raise_ScanDataEvent(ushort[] scanData, int scanNum, byte scanDir)
       {
         ScanReceivedHandler handler = this.ScanDataEvent;
         if (null != handler)
         {
-          handler(value0, value1, value2);
+          handler(scanData, scanNum, scanDir);
         }
       }
 
       [SpecialName]
-      protected  void raise_ScanFinishedEvent(object value0)
+      protected  void raise_ScanFinishedEvent(object source)
       {
         ScanCompletedHandler handler = this.ScanFinishedEvent;
         if (null != handler)
         {
-          handler(value0);
+          handler(source);
         }
       }
 
       [SpecialName]
-      protected  void raise_NotificationEvent(object value0, string value1)
+      protected  void raise_NotificationEvent(object source, string message)
       {
         NotificationEventHandler handler = this.NotificationEvent;
         if (null != handler)
         {
-          handler(value0, value1);
+          handler(source, message);
         }
       }
 
@@ -604,15 +604,14 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         // Placeholder text used when no ID is available. An available ID is returned with its dots
         // removed.
         hStr = "Unique ID Unavailable";
-        string str1;
+        string uniqueId;
         if (null != identCfg)
         {
-          str1 = identCfg.m_hStrUniqueID;
-          if (null != str1)
+          uniqueId = identCfg.m_hStrUniqueID;
+          if (null != uniqueId)
           {
-              hStr = str1;
               // The ID Displayed is no longer Dotted
-              hStr = str1.Replace(".", "");
+              hStr = uniqueId.Replace(".", "");
           }
         }
         return identCfg;
@@ -628,14 +627,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
         {
           this.WaitForOpCodeAck((short)TRU_REMOTE_REQ.REQUEST_CONFIG_METRICS);
         }
-          RemoteConfiguration rConfig1;
-          RemoteConfiguration retVal;
-        retVal = (rConfig1 = this.rConfig);
-        if (null == rConfig1)
-        {
-              retVal = this.rConfig;
-        }
-        return retVal;
+        return this.rConfig;
       }
 
       /// <summary>
