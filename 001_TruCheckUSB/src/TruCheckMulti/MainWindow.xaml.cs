@@ -126,9 +126,9 @@ namespace TruCheckMulti
         /// <summary>
         /// A null dialog result counts as not accepted, the same as false.
         /// </summary>
-        private static bool GetResult(bool? var)
+        private static bool GetResult(bool? value)
         {
-            return ((bool?)var) ?? false;
+            return value ?? false;
         }
         private bool IsLaserActive()
         {

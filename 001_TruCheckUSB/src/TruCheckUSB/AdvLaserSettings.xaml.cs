@@ -101,12 +101,12 @@ namespace TruCheckUSB
         /// <summary>
         /// A null (indeterminate) check state counts as false.
         /// </summary>
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         {
-            if (var == null)
+            if (value == null)
                 return false;
             else
-                return (bool)var;
+                return (bool)value;
         }
 
         private void saveDefault_Click(object sender, RoutedEventArgs e)

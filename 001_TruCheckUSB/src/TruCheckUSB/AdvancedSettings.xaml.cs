@@ -234,11 +234,11 @@ namespace TruCheckUSB
         /// <summary>
         /// An indeterminate (null) checkbox counts as unchecked.
         /// </summary>
-        private bool GetResult(Boolean? var)
+        private bool GetResult(Boolean? value)
         {
-            if (var == null)
+            if (value == null)
                 return false;
-            return (bool)var;
+            return (bool)value;
         }
 
         private void setFocus_Click(object sender, RoutedEventArgs e)

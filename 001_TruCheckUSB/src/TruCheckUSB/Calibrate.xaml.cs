@@ -95,15 +95,15 @@ namespace TruCheckUSB
         /// </summary>
         /// <param name="var">Nullable bool value</param>
         /// <returns>Boolean value</returns>
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         {
             // An unset (null) radio button counts as unchecked.
-            if (var == null)
+            if (value == null)
             {
                 return false;
             }
 
-            return (bool)var;
+            return (bool)value;
         }
 
         /// <summary>

@@ -59,12 +59,12 @@ namespace TruCheckUSB
 
         }
 
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         {
-            if (var == null)
+            if (value == null)
                 return false;
 
-            return (bool)var;
+            return (bool)value;
         }
 
 

@@ -217,12 +217,12 @@ namespace TruCheckUSB
         /// <summary>
         /// The indeterminate (null) state of a check box counts as unchecked.
         /// </summary>
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         {
-            if (var == null)
+            if (value == null)
                 return false;
 
-            return (bool)var;
+            return (bool)value;
         }
 
         private void save_Click(object sender, RoutedEventArgs e)

@@ -32,12 +32,12 @@ namespace TruCheckUSB
             this.Close();
         }
 
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         {
-            if (var == null)
+            if (value == null)
                 return false;
             else
-                return (bool)var;
+                return (bool)value;
         }
 
         /// <summary>

@@ -65,9 +65,9 @@ namespace TruCheckUSB {
         }
 
         // there has got to be a better way to do this than to create a method for bool?
-        private static bool GetResult(bool? var) {
+        private static bool GetResult(bool? value) {
             // A dialog closed without a result (null) counts as cancelled.
-            return (var.HasValue) ? var.Value : false;
+            return (value.HasValue) ? value.Value : false;
         }
 
         private void zendaNor_DisplayCycleResults(object sender, DecodeResults results) {

@@ -371,14 +371,14 @@ namespace TruCheckUSB
         /// <summary>
         /// Treats an indeterminate or unset check box (null) as unchecked.
         /// </summary>
-        private static bool GetResult(bool? var)
+        private static bool GetResult(bool? value)
         {
-            if (!var.HasValue)
+            if (!value.HasValue)
             {
                 return false;
             }
 
-            return var.Value;
+            return value.Value;
         }
 
         /// <summary>

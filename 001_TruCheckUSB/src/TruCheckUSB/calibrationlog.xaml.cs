@@ -25,15 +25,15 @@ namespace TruCheckUSB
             Close();
         }
 
-        private bool GetResult(bool? var)
+        private bool GetResult(bool? value)
         { 
-            if (!var.HasValue)
+            if (!value.HasValue)
             {
                 return false;
             }
             else
             {
-                return var.Value;
+                return value.Value;
             }
         }
 

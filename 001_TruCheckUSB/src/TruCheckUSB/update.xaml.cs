@@ -105,13 +105,13 @@ namespace TruCheckUSB
             return ShowDialog();
         }
 
-        private static bool GetResult(bool? var)
+        private static bool GetResult(bool? value)
         {
-            if (!var.HasValue) 
+            if (!value.HasValue) 
             {
                 return false;
             }
-            return var.Value;
+            return value.Value;
         }
 
         private void InitializeProgressBar()
