@@ -24,16 +24,16 @@ namespace TruCheckUSB
         /// Field-by-field copy; strings are immutable, so the copy shares nothing that can be
         /// changed through the source.
         /// </summary>
-        public UserInfo(UserInfo info1)
+        public UserInfo(UserInfo source)
         {
-            this.UserName = info1.UserName;
-            this.CompanyName = info1.CompanyName;
-            this.LogoImageURL = info1.LogoImageURL;
-            this.BatchNumber = info1.BatchNumber;
-            this.BatchAutoCapture = info1.BatchAutoCapture;
-            this.NoBatchSelection = info1.NoBatchSelection;
-            this.JobNumber = info1.JobNumber;
-            this.ProductName = info1.ProductName;
+            this.UserName = source.UserName;
+            this.CompanyName = source.CompanyName;
+            this.LogoImageURL = source.LogoImageURL;
+            this.BatchNumber = source.BatchNumber;
+            this.BatchAutoCapture = source.BatchAutoCapture;
+            this.NoBatchSelection = source.NoBatchSelection;
+            this.JobNumber = source.JobNumber;
+            this.ProductName = source.ProductName;
         }
 
         /// <summary>

@@ -76,25 +76,25 @@ namespace TruCheckUSB
                 this.saveFileDialog.RestoreDirectory = true;
                 this.saveFileDialog.Title = "Save update file";
 
-                ZendaNor tc1 = ApplicationInfo.TCControl;
+                ZendaNor control = ApplicationInfo.TCControl;
 
                 switch (this.updateInfo.state) 
                 {
                     case UpdateState.InitialStage:
                         this.downloadState = 0;
-                        this.download.Content = tc1.StringResources == null ? "Download" : tc1.StringResources["download"];
+                        this.download.Content = control.StringResources == null ? "Download" : control.StringResources["download"];
                         this.download.IsEnabled = false;
                         break;
 
                     case UpdateState.DownloadAvailable:
                         this.downloadState = 0;
-                        this.download.Content = tc1.StringResources == null ? "Download" : tc1.StringResources["download"];
+                        this.download.Content = control.StringResources == null ? "Download" : control.StringResources["download"];
                         this.download.IsEnabled = true;
                         break;
 
                     case UpdateState.UpdateAvailable:
                         this.downloadState = 2;
-                        this.download.Content = tc1.StringResources == null ? "Install" : tc1.StringResources["Install"];
+                        this.download.Content = control.StringResources == null ? "Install" : control.StringResources["Install"];
                         this.download.IsEnabled = true;
                         break;
                 }

@@ -141,35 +141,32 @@ namespace FFTTools
             Char versionNumber = reader.ReadChar();
             if ((SByte)versionNumber == 0)
             {
-                Double xd;
-                Int32 index, i, j, temp;
+                Int32 i, column;
 
                 for (i = 0; i <= fftSize/2; i++)
                 {
                     // Only half the spectrum is stored, so each value is mirrored to the
                     // conjugate-symmetric cell at ((N-i) mod N, (N-j) mod N), with the imaginary
-                    // part negated. For example, row 1, col 2 also fills row 511, col 510.
-                    int j1 = (int)(fftSize - i) & (int)(fftSize - 1);
-                    int mod2 = 0;
-                    for ( temp = 0; temp < fftSize; temp++, mod2 = (mod2-1) & (int)(fftSize-1) )
+                    // part negated. For example, row 1, column 2 also fills row 511, column 510.
+                    int mirrorRow = (int)(fftSize - i) & (int)(fftSize - 1);
+                    int mirrorCol = 0;
+                    for ( column = 0; column < fftSize; column++, mirrorCol = (mirrorCol-1) & (int)(fftSize-1) )
                     {
-                        xd = reader.ReadSingle();
-                        Single fv = (Single)xd;
-                        frequencyInformation[i, temp].real = fv;
-                        frequencyInformation[j1, mod2].real = fv;
+                        Single fv = reader.ReadSingle();
+                        frequencyInformation[i, column].real = fv;
+                        frequencyInformation[mirrorRow, mirrorCol].real = fv;
                     }
                 }
 
                 for (i = 0; i <= fftSize/2; i++)
                 {
-                    int j1 = (int)(fftSize - i) & (int)(fftSize - 1);
-                    int mod2 = 0;
-                    for ( temp = 0; temp < fftSize; temp++, mod2 = (mod2-1) & (int)(fftSize-1) )
+                    int mirrorRow = (int)(fftSize - i) & (int)(fftSize - 1);
+                    int mirrorCol = 0;
+                    for ( column = 0; column < fftSize; column++, mirrorCol = (mirrorCol-1) & (int)(fftSize-1) )
                     {
-                        xd = reader.ReadSingle();
-                        Single fv = (Single)xd;
-                        frequencyInformation[i, temp].imag = fv;
-                        frequencyInformation[j1, mod2].imag = -1f * fv;
+                        Single fv = reader.ReadSingle();
+                        frequencyInformation[i, column].imag = fv;
+                        frequencyInformation[mirrorRow, mirrorCol].imag = -1f * fv;
                     }
                 }
 

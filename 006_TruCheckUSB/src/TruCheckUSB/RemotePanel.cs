@@ -766,7 +766,7 @@ namespace TruCheckUSB
 			bool result = false;
 			object savedObj = null;
 			System.IO.FileStream inStm = null;
-			CrossVersionDeserializationBinder c;
+			CrossVersionDeserializationBinder versionBinder;
 
 			System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter = 
 						new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
@@ -810,7 +810,7 @@ namespace TruCheckUSB
 				
 				try {
 					#region saving settings
-					c = (formatter.Binder as CrossVersionDeserializationBinder);
+					versionBinder = (formatter.Binder as CrossVersionDeserializationBinder);
 					result = true;
 
 					if (this is TruCheckUSB.CameraPanel)
@@ -823,7 +823,7 @@ namespace TruCheckUSB
 						((CameraPanel)this).AddToHwLog("Success.");
 
 					// due to string field that cant be null, we have to deal with serialization issues
-					if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 2 || (c.MinorRev == 2 && c.Build <= 3)))) {
+					if (versionBinder.MajorRev < 2 || (versionBinder.MajorRev == 2 && (versionBinder.MinorRev < 2 || (versionBinder.MinorRev == 2 && versionBinder.Build <= 3)))) {
 						if (this is TruCheckUSB.CameraPanel)
 							((CameraPanel)this).AddToHwLog("Old settigns file detected. Converting.");
 
@@ -852,14 +852,14 @@ namespace TruCheckUSB
 
 						// try to make sense of version-to-version incompatibility
 						// settings up to 2.3.5 kept the laser offset in cutoutOffset
-						if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 3 || (c.MinorRev == 3 && c.Build <= 5)))) {
+						if (versionBinder.MajorRev < 2 || (versionBinder.MajorRev == 2 && (versionBinder.MinorRev < 3 || (versionBinder.MinorRev == 3 && versionBinder.Build <= 5)))) {
 							remoteSettings.laserOffset = remoteSettings.cutoutOffset;
 							remoteSettings.cutoutWidth = -1;
 							remoteSettings.cutoutHeight = -1;
 							remoteSettings.cutoutOffset = -1;
 						}
 						// add wavelength on duo/tct
-						else if (c.MajorRev < 2 || (c.MajorRev == 2 && (c.MinorRev < 3 || (c.MinorRev == 3 && c.Build <= 16)))) {
+						else if (versionBinder.MajorRev < 2 || (versionBinder.MajorRev == 2 && (versionBinder.MinorRev < 3 || (versionBinder.MinorRev == 3 && versionBinder.Build <= 16)))) {
 							remoteSettings.wavelength = -1;
 						}
 					}

@@ -25,7 +25,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
                 {
                         do
                         {
-                            *(pBytes + *indx) = (byte)(Convert.ToByte(Convert.ToChar(hStr_var[i])));
+                            *(pBytes + *indx) = Convert.ToByte(hStr_var[i]);
                             *checksum += *(pBytes + *indx);
                             (*indx)++;
                             i++;
@@ -39,7 +39,7 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBLaser
             }
 
             if (i == hStr_var.Length)
-            { retVal = true; ; }
+            { retVal = true; }
             return retVal;
         }
 
