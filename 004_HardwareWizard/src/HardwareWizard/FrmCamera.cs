@@ -343,30 +343,30 @@ namespace HardwareWizard
 		/// Finds the ID in devcon output and checks only its block, up to the next "USB\VID_" line
 		/// or the end. Sets 0x10 as a side effect.
 		/// </summary>
-		private bool FindDevice(string devString, string tmpString, PictureBox statusPicBox)
+		private bool FindDevice(string devString, string devconOutput, PictureBox statusPicBox)
 		{
 			int currPos;
-			string tmpString2 = null;
+			string deviceBlock = null;
 			bool retVal;
 
-			tmpString2 = "";
+			deviceBlock = "";
 
-			string tempVar = devString.Replace("\"", "");
-			currPos = tmpString.IndexOf(tempVar);
+			string deviceId = devString.Replace("\"", "");
+			currPos = devconOutput.IndexOf(deviceId);
 
 			if (currPos != -1)
 			{
-				int nextPos = tmpString.IndexOf("\nUSB\\VID_", currPos+1);
+				int nextPos = devconOutput.IndexOf("\nUSB\\VID_", currPos+1);
 				if (nextPos != -1)
 				{
-					tmpString2 = tmpString.Substring(currPos, nextPos-currPos);
+					deviceBlock = devconOutput.Substring(currPos, nextPos-currPos);
 				}
 				else
 				{
-					tmpString2 = tmpString.Substring(currPos, tmpString.Length-currPos);
+					deviceBlock = devconOutput.Substring(currPos, devconOutput.Length-currPos);
 				}
 
-				if (tmpString2.IndexOf("Device has a problem") != -1)
+				if (deviceBlock.IndexOf("Device has a problem") != -1)
 				{
 					statusPicBox.Image = exclaimBitmap;
 					hardwareStatus |= 0x10;

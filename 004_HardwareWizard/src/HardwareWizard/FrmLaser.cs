@@ -289,7 +289,7 @@ namespace HardwareWizard
 			}
 		}
 
-		private bool FindDevice(String devString, String tmpString, PictureBox statusPicBox)
+		private bool FindDevice(String devString, String devconOutput, PictureBox statusPicBox)
 		{				
 			int i, j;
 			String returnString;
@@ -301,21 +301,21 @@ namespace HardwareWizard
 			// The output lists IDs without quotes, so the quotes must be removed before searching.
 			processedString = devString.Replace("\"", ""); // remove quotes from device ID
 
-			i = tmpString.IndexOf(processedString);
+			i = devconOutput.IndexOf(processedString);
 			
 			if(i != -1)
 			{
 				// The section runs from this device's ID up to the next line that starts with a
 				// USB ID. A "Device has a problem" message is then matched only to the device it
 				// belongs to. With no later device, the section runs to the end of the output.
-				j = tmpString.IndexOf("\nUSB\\VID_", (i+1));
+				j = devconOutput.IndexOf("\nUSB\\VID_", (i+1));
 				if(j != -1)
 				{
-					returnString = tmpString.Substring(i, j-i);
+					returnString = devconOutput.Substring(i, j-i);
 				}
 				else
 				{
-					returnString = tmpString.Substring(i, tmpString.Length - i);
+					returnString = devconOutput.Substring(i, devconOutput.Length - i);
 				}
 				
 				if(returnString.IndexOf("Device has a problem") != -1) 
