@@ -1020,7 +1020,7 @@ namespace TruCheckUSB
                 scanCount = 10;
             }
 
-            if (uccMode != 0 && uccMode != 2 && uccMode != 3 && uccMode!=  4)
+            if (uccMode != (int)UccMode.UCC_ECC200 && uccMode != (int)UccMode.UCC_DataMatrix && uccMode != (int)UccMode.UCC_Autodetect && uccMode != (int)UccMode.UCC_FormatCheck)
             {
                 uccMode = 0;
             }
@@ -1158,7 +1158,7 @@ namespace TruCheckUSB
 
 
 
-            if ((int)lastMilSpec < 0 || (int)lastMilSpec >= 7)
+            if (lastMilSpec < MilStandardSpec.None || lastMilSpec >= MilStandardSpec.LastMilSpecNumber)
             {
                 lastMilSpec = MilStandardSpec.None;
             }

@@ -692,14 +692,14 @@ namespace TruCheckUSB
                 // found, that is when the format grade is not "N/A". Modes 2 and 4 always apply
                 // the GS1 grade. Other modes use the pass-grade rule, but only when the MIL-130
                 // grade is not being printed.
-                if (systemSettings.uccMode == 3)
+                if (systemSettings.uccMode == (int)UccMode.UCC_Autodetect)
                 {
                     if (decodeResults.mil130FormatGrade.Equals("N/A"))
                         decodeResults.mil130QualityGrade = "FUNC1 not found. Did not check GS1 Data Format";
                     else
                         SetGS1OverallGrade();
                 }//compliance with user format
-                else if (systemSettings.uccMode == 2 || systemSettings.uccMode == 4)
+                else if (systemSettings.uccMode == (int)UccMode.UCC_DataMatrix || systemSettings.uccMode == (int)UccMode.UCC_FormatCheck)
                 {
                     //compliance with default format
                     SetGS1OverallGrade();
