@@ -32,7 +32,7 @@ namespace Tests.HardwareWizard
 
 	public class WizardTests : InOutputFolder
 	{
-		public WizardTests() : base("004_HardwareWizard") { }
+		public WizardTests() : base("HardwareWizard") { }
 
 		private static T Get<T>(object form, string name) => (T)form.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
 
@@ -95,7 +95,7 @@ namespace Tests.HardwareWizard
 	{
 		private readonly string log;
 
-		public InstallerTests() : base("005_HardwareWizard")
+		public InstallerTests() : base("InstallDriver")
 		{
 			log = Path.Combine(Environment.CurrentDirectory, "Drivers", "install.log");
 			File.Delete(log);

@@ -19,7 +19,7 @@ namespace Tests.ZendaNor
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
             string restore = Directory.GetCurrentDirectory();
-            string demo = Path.Combine(Path.GetDirectoryName(typeof(VerifyReportTests).Assembly.Location), "../../../006_TruCheckUSB/src/Resources", demoImage);
+            string demo = Path.Combine(Path.GetDirectoryName(typeof(VerifyReportTests).Assembly.Location), "../../../ZendaNor/src/Resources", demoImage);
             using (Bitmap image = new Bitmap(demo))
             using (TcCoreManaged tcObj = new TcCoreManaged((uint)image.Height, (uint)image.Width))
             {
