@@ -208,8 +208,20 @@ namespace TruCheckUSB
             }
 
             // Every type is resolved against the running assembly, whatever assembly the stream
-            // names. A name that cannot be found gives null.
+            // names. A name not found there is taken only from the core library's System,
+            // System.Collections and System.Collections.Generic namespaces (the settings hold a
+            // List<string>), never as a delegate; any other type is refused and the read throws.
             typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, currentAssemblyName));
+            if (typeToDeserialize == null)
+            {
+                typeToDeserialize = Type.GetType(String.Format("{0}, {1}", typeName, typeof(object).Assembly.FullName), false);
+                if (typeToDeserialize == null || typeof(Delegate).IsAssignableFrom(typeToDeserialize)
+                    || typeToDeserialize.FullName == "System.DelegateSerializationHolder"
+                    || (typeToDeserialize.Namespace != "System" && typeToDeserialize.Namespace != "System.Collections" && typeToDeserialize.Namespace != "System.Collections.Generic"))
+                {
+                    throw new SerializationException("Unexpected type in settings file: " + typeName);
+                }
+            }
 
             return typeToDeserialize;
         }

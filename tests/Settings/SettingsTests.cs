@@ -124,6 +124,13 @@ namespace Tests.Settings
             Assert.Equal(SelectedLighting.Dome, r.lastSelectedLights);
         }
 
+        // A settings file is read only as settings: a stream naming any other type is refused.
+        [Fact]
+        public void StreamOfAnotherTypeIsRefusedWhenSettingsAreRead()
+        {
+            Assert.Throws<SerializationException>(() => LoadLikeRemotePanel(Save(new System.Text.StringBuilder("usbset"))));
+        }
+
         static string WriteXml(string values)
         {
             string path = Path.GetTempFileName();

@@ -42,13 +42,13 @@ namespace Tests.ZendaNor
             }
         }
 
-        // ReadFilesFromRemote into LRFS, then the three readers (settings and hotkeys through the binder).
-        private static object Load(TruRemoteControl remote, string lrfs, int i, bool binder)
+        // ReadFilesFromRemote into LRFS, then the three readers, each through the binder.
+        private static object Load(TruRemoteControl remote, string lrfs, int i)
         {
             string file = Path.Combine(lrfs, names[i]);
             Assert.True(remote.mTruRmtFile((int)TRUL_FILE_OPTS.FILE_READ, file, null));
             using (FileStream stream = File.OpenRead(file))
-                return new BinaryFormatter { Binder = binder ? new CrossVersionDeserializationBinder() : null }.Deserialize(stream);
+                return new BinaryFormatter { Binder = new CrossVersionDeserializationBinder() }.Deserialize(stream);
         }
 
         [Fact]
@@ -65,10 +65,10 @@ namespace Tests.ZendaNor
             Assert.Equal(1, TruRemoteControl.EnumerateDevices());
             remote = TruRemoteControl.GetDevice(0);
             string lrfs = Directory.CreateDirectory(Path.Combine(dir, "LRFS")).FullName;
-            Assert.Equal(1.75, ((SystemSettings)Load(remote, lrfs, 0, true)).scanLength);
-            HotkeyInfo[] hotkeys = (HotkeyInfo[])Load(remote, lrfs, 1, true);
+            Assert.Equal(1.75, ((SystemSettings)Load(remote, lrfs, 0)).scanLength);
+            HotkeyInfo[] hotkeys = (HotkeyInfo[])Load(remote, lrfs, 1);
             Assert.Equal(new[] { 0.25, 1.75, 0.25, 0.75 }, new[] { hotkeys[0].begin, hotkeys[0].length, hotkeys[1].begin, hotkeys[1].length });
-            Assert.Equal("L0002", ((RemoteConfiguration)Load(remote, lrfs, 2, false)).Serial);
+            Assert.Equal("L0002", ((RemoteConfiguration)Load(remote, lrfs, 2)).Serial);
         }
     }
 }

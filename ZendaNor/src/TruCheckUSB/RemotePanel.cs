@@ -930,6 +930,7 @@ namespace TruCheckUSB
 
 					System.Runtime.Serialization.Formatters.Binary.BinaryFormatter formatter =
 						new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter();
+					formatter.Binder = new CrossVersionDeserializationBinder();
 
 
 					if (this is TruCheckUSB.CameraPanel)
