@@ -598,7 +598,7 @@ namespace TruCheckUSB
 				return null;
 			}
 
-			uint hashCode = (uint)serial.GetHashCode();
+			uint hashCode = (uint)SerialHash(serial);
 			serialFilename = "";
 			uint divisor = 1;
 			for (int i = 0; i < 6; i++) {
@@ -607,6 +607,25 @@ namespace TruCheckUSB
 			}
 
 			return serialFilename;
+		}
+
+		/// <summary>
+		/// The string hash of a 32-bit .NET Framework process, written out so that a serial gives
+		/// the same file names in every process, whatever its bitness or runtime
+		/// </summary>
+		private static int SerialHash(string serial) {
+			unchecked {
+				int hash1 = (5381 << 16) + 5381;
+				int hash2 = hash1;
+				// the characters are taken in pairs, the first in the low half of each word
+				for (int i = 0; i < serial.Length; i += 4) {
+					hash1 = ((hash1 << 5) + hash1 + (hash1 >> 27)) ^ (serial[i] | (i + 1 < serial.Length ? serial[i + 1] << 16 : 0));
+					if (i + 2 < serial.Length) {
+						hash2 = ((hash2 << 5) + hash2 + (hash2 >> 27)) ^ (serial[i + 2] | (i + 3 < serial.Length ? serial[i + 3] << 16 : 0));
+					}
+				}
+				return hash1 + (hash2 * 1566083941);
+			}
 		}
 
 		private char ConvertBase36ToAlphaNumeric(uint x) {
