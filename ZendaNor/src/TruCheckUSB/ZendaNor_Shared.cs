@@ -980,16 +980,13 @@ namespace TruCheckUSB
 
         public void SetUseAdvancedCorrection(bool value)
         {
-            // The remote config is saved even when there is no active panel, and that call
-            // dereferences the null panel.
             if (this.activeRemotePanel != null)
             {
                 tcObj.SetSettingUseModCenters(Convert.ToSByte(value), 3);
                 systemSettings.useAdvancedCorrection = value;
                 activeRemotePanel.ImageCorrection = value;
+                this.activeRemotePanel.SaveRemoteConfig();
             }
-
-            this.activeRemotePanel.SaveRemoteConfig();
         }
 
         public void SetUserInformation(UserInfo value)
