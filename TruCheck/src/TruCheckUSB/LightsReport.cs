@@ -35,31 +35,31 @@ namespace TruCheckUSB
             isChecked = false;
         }
 
-        private String Data
+        public String Data
         {
             get { return overallData; }
             set { overallData = value; }
         }
 
-        private String Overall_Grade
+        public String Overall_Grade
         {
             get { return overallGrade; }
             set { overallGrade = value; }
         }
 
-        private String Light_Configuration
+        public String Light_Configuration
         {
             get { return lightsConfig; }
             set { lightsConfig = value; }
         }
 
-        private String Symbology
+        public String Symbology
         {
             get { return symbology; }
             set { symbology = value; }
         }
 
-        private bool Select
+        public bool Select
         {
             get { return isChecked; }
             set { isChecked = value; }
