@@ -380,10 +380,10 @@ namespace TruCheckUSB.TruCheckRemote.TruCheckUSBCamera
             if (handleAcquired)
             {
                 byte[] packet = new byte[65];
-                deviceRWStream.BeginRead(packet, 0, packet.Length, new AsyncCallback(ReadCompleted), packet);
-                // The event is reset after BeginRead is issued; a read that completes before the
-                // reset would lose its signal and time out.
+                // The event is reset before BeginRead is issued, so a read that completes at once
+                // keeps its signal.
                 asyncReadCompleteEvent.Reset();
+                deviceRWStream.BeginRead(packet, 0, packet.Length, new AsyncCallback(ReadCompleted), packet);
             }
         }
         private bool AsyncRead(byte[] dataPacket)
