@@ -89,8 +89,8 @@ namespace TruCheckUSB
         /// <param name="writer"></param>
         public void WriteXml(XmlWriter writer)
         {
-            //write the datetime in string format
-            writer.WriteString(timestamp.ToString("ddd dd-MMM-yyyy hh:mm:ss tt"));
+            //write the datetime in the round-trip format, which ReadXml reads back whole in any culture
+            writer.WriteString(timestamp.ToString("o"));
         }
 
         /// <summary>
